@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class animateClouds : MonoBehavior
+{
+    private float offset;
+
+    private void Update()
+    {
+        this.offset += 0.005f * Time.deltaTime;
+        this.GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(this.offset, 0f));
+    }
+}

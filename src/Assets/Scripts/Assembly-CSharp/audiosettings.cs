@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class audiosettings : MonoBehavior
+{
+    private void Awake()
+    {
+        cAudio.Init();
+        cAudio.CreateLabel("Music", 0.8f, null);
+        cAudio.CreateLabel("SFX", 0.8f, null);
+        cAudio.CreateLabel("Speech", 0.8f, null);
+        cAudio.Load();
+    }
+}

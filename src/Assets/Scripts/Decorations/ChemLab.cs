@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class ChemLab : MonoBehavior {
+    public AudioClip boilSound;
+    private AudioSource boilsource;
+
+    void OnEnable() {
+        boilsource = cAudio.Play("Theme SFX", boilSound, true);
+    }
+
+    void OnDisable() {
+        if (boilsource != null) {
+            boilsource.Stop();
+        }
+    }
+}

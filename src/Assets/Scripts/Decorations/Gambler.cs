@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Gambler : MonoBehavior {
+    public Transform hand1;
+    public Vector3 hand1pos;
+
+    void Start() {
+        hand1pos = hand1.localPosition;
+    }
+
+    void LateUpdate() {
+        hand1.localPosition = hand1pos;
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class Swim : MonoBehavior {
+    public ParticleSystem[] fish;
+
+    void Start() {
+        InvokeRepeating("SpawnFish", 0f, 3f);
+    }
+
+    void SpawnFish() {
+        for (int i = 0; i < fish.Length; i++) {
+            int cheese = UnityEngine.Random.Range(0, 10);
+            if (cheese == 0) {
+                fish[i].Emit(UnityEngine.Random.Range(0,5));
+                
+            }
+        }
+    }
+}

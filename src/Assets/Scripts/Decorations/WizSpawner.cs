@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class WizSpawner : MonoBehavior {
+    public GameObject wizard;
+	private GameObject ourWiz;
+
+    void OnEnable() {
+		if(ourWiz){
+			Destroy(ourWiz);
+		}
+		ourWiz = (GameObject) Instantiate(wizard, wizard.transform.position, wizard.transform.rotation);
+		ourWiz.transform.parent = transform.parent;
+
+		ourWiz.SetActive(true);
+    }
+}

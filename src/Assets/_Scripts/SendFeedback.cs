@@ -1,0 +1,18 @@
+using UnityEngine;
+using Opencoding.Console;
+
+
+public class SendFeedback : MonoBehavior {
+
+	public void ContactUs()
+	{
+		Debug.Log("Feedback button has been pressed.");
+		DebugConsole.Instance.EmailLog();
+		ExtensionMethods.ExecuteWhen(this, () => { DebugConsole.IsVisible = false; },  () => { return DebugConsole.IsVisible; } );
+	}
+
+    void OnMouseDown()
+    {
+        ContactUs();
+    }
+}

@@ -1,0 +1,94 @@
+using UnityEngine;
+
+public class soundSliders : MonoBehaviour {
+
+private bool pressing;
+private float sliderpos;
+public Transform zero;
+public Transform max;
+private float _volume;
+
+private float musicOffset;
+public mainScript ourMainScript;
+private AudioSource ourMusic;
+bool musicNeedsSave = false;
+bool fxNeedsSave = false;
+bool isMusic = false;
+bool onScreen;
+
+void Start() {
+	if(gameObject.name == "slider - music") {
+		isMusic = true;
+		GameObject MUSIC = GameObject.FindWithTag("music");
+		if(MUSIC) {
+			ourMusic = MUSIC.GetComponent<AudioSource>();
+		}
+	}	
+		if(isMusic && ourMusic) {
+			ourMainScript.musicVolume = (int)(ourMusic.volume * 100);
+			_volume = ourMainScript.musicVolume / 100f;
+			musicOffset = _volume * 2f;
+			if (PlayerPrefs.HasKey ("Music Volume")){
+				float _volume1 = PlayerPrefs.GetInt("Music Volume");
+				_volume1 = _volume1 / 100f;
+				_volume = _volume1;
+			}
+			transform.localPosition = new Vector3(_volume*4.2f - 2.3f, 0, -0.5f);
+			ourMusic.volume = _volume * musicOffset;
+			ourMusic.Play();
+		}else{
+			if (PlayerPrefs.HasKey ("Fx Volume")){
+				int _volume1 = PlayerPrefs.GetInt("Fx Volume");
+				ourMainScript.soundFXVolume = _volume1;
+			}
+			_volume = ourMainScript.soundFXVolume / 100f;
+			transform.localPosition = new Vector3(_volume*4.2f - 2.3f, -0.7864899f, -0.5f);
+		}
+	
+	InvokeRepeating("CheckIfOnscreen", 2f, 10f);
+}
+void CheckIfOnscreen() {
+	if(Camera.main.WorldToViewportPoint(transform.position).x > 0) {
+		onScreen = true;
+	} else {
+		onScreen = false;
+	}
+}
+void Update () {
+	if(onScreen) {
+		if (Input.GetMouseButton(0)) {
+			Vector3 mousePos = Input.mousePosition;
+			Ray mres = Camera.main.ScreenPointToRay(mousePos);
+			RaycastHit thitinfo;
+			if(Physics.Raycast(mres, out thitinfo)){
+				if(thitinfo.collider.gameObject == this.gameObject){
+					pressing = true;
+				}
+			}
+			if(pressing){
+				sliderpos = Mathf.Clamp(mres.origin.x, zero.position.x, max.position.x);
+				transform.position = new Vector3(sliderpos, transform.position.y, transform.position.z);
+				_volume = (sliderpos - zero.position.x) /4.2f;
+				if(isMusic && ourMusic) {
+					ourMainScript.musicVolume = (int)(_volume * 100f);
+					ourMusic.volume = _volume * musicOffset;
+					musicNeedsSave = true;
+				}else{
+					ourMainScript.soundFXVolume = (int)(_volume * 100f);
+					fxNeedsSave = true;
+				}
+			}
+		}else {
+			pressing = false;
+			if(musicNeedsSave) {
+				PlayerPrefs.SetInt("Music Volume", ourMainScript.musicVolume);
+				musicNeedsSave = false;
+			}
+			if(fxNeedsSave) {
+				PlayerPrefs.SetInt("Fx Volume", ourMainScript.soundFXVolume);
+				fxNeedsSave = false;
+			}
+		}
+	}
+}
+}
