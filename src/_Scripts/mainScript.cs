@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Soomla.Store;
+using GameEnums;
 
 
 public class mainScript : MonoBehaviour {
@@ -27,6 +28,11 @@ public class mainScript : MonoBehaviour {
 		public string score;
 		public int rank;
         public int level;
+	}
+
+	public enum SFXEnum {
+		MenuNavigationUp = 15,
+		CubeChimeSuccess = 18
 	}
 
     /////////////////////////////////////////////////////////////////////////////////////////////////
@@ -844,7 +850,7 @@ public class mainScript : MonoBehaviour {
     }
 
     public void OnMarketPurchase(PurchasableVirtualItem item, string purchaseToken, string payload, string orderID) {
-        Analytics.Transaction(item.ItemId, (decimal)item.GetPrice(), "USD", orderID);
+        Analytics.Transaction(item.ItemId, (decimal)item.GetPrice(), "USD");
         Shop.UpdateCuboAmount();
         cuboAmount.SetText(CubosAmount.ToString());
         InitTripler();
@@ -957,6 +963,9 @@ public class mainScript : MonoBehaviour {
                 quitBox.SetActive(true);
             } else if (!quitBoxUp && quitBox.activeSelf) {
                 quitBox.SetActive(false);
+            }
+            if (Input.GetKeyDown(KeyCode.Escape) && !quitBoxUp && !canPlay && !showingGetReadyScreen && cubeMenu.activeSelf && !newGameScrpt.selectionMenuUp) {
+                quitBoxUp = true;
             }
         }
         //_gameover = timer or moves is 0

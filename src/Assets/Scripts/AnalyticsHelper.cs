@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Cloud.Analytics;
 
-public class AnalyticsHelper : MonoBehavior {
+public class AnalyticsHelper : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {

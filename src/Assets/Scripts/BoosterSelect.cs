@@ -3,7 +3,7 @@ using Soomla.Store;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class boosterSelect : MonoBehavior
+public class boosterSelect : MonoBehaviour
 {
     public static boosterSelect instance;
     private Color pulseColor;

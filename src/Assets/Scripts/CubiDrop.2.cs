@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using GameEnums; 
 
-public class SplashCubi : MonoBehavior {
+public class SplashCubi : MonoBehaviour {
 	public GameObject blue;
 	public GameObject red;
 	public GameObject green;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class CubiDrop : MonoBehavior
+public class CubiDrop : MonoBehaviour
 {
 	public static CubiDrop Instance;
 	public List<SplashCubi> cubis = new List<SplashCubi>();

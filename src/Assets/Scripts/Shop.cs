@@ -9,7 +9,7 @@ using Soomla.Store;
 using Soomla;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-public class Shop : MonoBehavior {
+public class Shop : MonoBehaviour {
 	
 	[System.Serializable]
 	public class itemClass {

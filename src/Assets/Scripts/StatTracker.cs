@@ -1,7 +1,7 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-public class StatTracker : MonoBehavior {
+public class StatTracker : MonoBehaviour {
     public static StatTracker Instance;
 
     public static ObscuredInt destroyedCubes;

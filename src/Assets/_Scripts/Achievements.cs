@@ -1,7 +1,7 @@
 using Soomla.Store;
 using UnityEngine;
 
-public class Achievements : MonoBehavior
+public class Achievements : MonoBehaviour
 {
     public static Achievements Instance;
     private float stopWatch = 0;

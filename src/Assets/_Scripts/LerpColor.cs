@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class LerpColor : MonoBehavior {
+public class LerpColor : MonoBehaviour {
 
 	public Image image;
 	public Color32 color1 = Color.white;

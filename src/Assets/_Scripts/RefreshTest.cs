@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 [ExecuteInEditMode]
-public class RefreshTestCS : MonoBehavior
+public class RefreshTestCS : MonoBehaviour
 {
 	public string buildName;
 	public int versionNumber;

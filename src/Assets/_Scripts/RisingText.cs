@@ -1,8 +1,9 @@
 using UnityEngine;
+using GameEnums;
 using System.Collections.Generic;
 
 [RequireComponent(typeof(SpriteFont))]
-public class RisingText : MonoBehavior
+public class RisingText : MonoBehaviour
 {
 	private Vector3 crds_delta;
     public  Color color = Color.white;

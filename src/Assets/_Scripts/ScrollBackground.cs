@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ScrollBackground : MonoBehavior {
+public class ScrollBackground : MonoBehaviour {
 
 	private Vector2 savedOffset;
 	

@@ -2,7 +2,7 @@ using UnityEngine;
 using Opencoding.Console;
 
 
-public class SendFeedback : MonoBehavior {
+public class SendFeedback : MonoBehaviour {
 
 	public void ContactUs()
 	{

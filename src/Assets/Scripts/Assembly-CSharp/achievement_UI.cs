@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class achievement_UI : MonoBehavior
+public class achievement_UI : MonoBehaviour
 {
     private int completed;
     public Text ach_completed;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class animateClouds : MonoBehavior
+public class animateClouds : MonoBehaviour
 {
     private float offset;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class audiosettings : MonoBehavior
+public class audiosettings : MonoBehaviour
 {
     private void Awake()
     {

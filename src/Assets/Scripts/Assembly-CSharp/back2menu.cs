@@ -2,7 +2,7 @@ using System.Collections;
 using ScreenFaderComponents.Enumerators;
 using UnityEngine;
 
-public class back2menu : MonoBehavior
+public class back2menu : MonoBehaviour
 {
     private bool _stopping;
     private bool _hidden = true;

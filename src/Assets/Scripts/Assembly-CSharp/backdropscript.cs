@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public class backdropscript : MonoBehavior
+public class backdropscript : MonoBehaviour
 {
     private Hashtable bdV;
     private Hashtable bdH;

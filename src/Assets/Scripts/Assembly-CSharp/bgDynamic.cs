@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class bgDynamic : MonoBehavior
+public class bgDynamic : MonoBehaviour
 {
     private const string THEME_DYNAMICS = "themebgDynamics";
     public TextMesh themeTextMesh;

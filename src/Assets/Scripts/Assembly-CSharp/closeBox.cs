@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class closeBox : MonoBehavior
+public class closeBox : MonoBehaviour
 {
     public void closeThis()
     {

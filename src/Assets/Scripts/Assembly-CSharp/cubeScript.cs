@@ -1,6 +1,7 @@
 using UnityEngine;
+using GameEnums;
 
-public class cubeScript : MonoBehavior
+public class cubeScript : MonoBehaviour
 {
     public int cubiNumber;
     public int column;

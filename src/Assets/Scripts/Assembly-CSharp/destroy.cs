@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class destroy : MonoBehavior
+public class destroy : MonoBehaviour
 {
     public int destroyTime = 2;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class disableCam : MonoBehavior
+public class disableCam : MonoBehaviour
 {
     private Camera thisCamera;
     public mainScript _mainScrpt;

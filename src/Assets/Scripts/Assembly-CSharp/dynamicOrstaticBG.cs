@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class dynamicOrstaticBG : MonoBehavior
+public class dynamicOrstaticBG : MonoBehaviour
 {
     public GameObject staticBG;
     public GameObject[] dynamicBG;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class enterName : MonoBehavior
+public class enterName : MonoBehaviour
 {
     private TouchScreenKeyboard keyboard;
     public string playername;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class fixHud : MonoBehavior
+public class fixHud : MonoBehaviour
 {
     public Transform rightHudPieces;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class fixRotation : MonoBehavior
+public class fixRotation : MonoBehaviour
 {
     public Vector3 _fixedEulerAngles = new Vector3(0f, 0f, 0f);
 

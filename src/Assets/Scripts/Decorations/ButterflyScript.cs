@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class ButterflyScript : MonoBehavior {
+public class ButterflyScript : MonoBehaviour {
     public Animator butterAnim;
 
     private Vector3 startPos;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ChemLab : MonoBehavior {
+public class ChemLab : MonoBehaviour {
     public AudioClip boilSound;
     private AudioSource boilsource;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class Dice : MonoBehavior {
+public class Dice : MonoBehaviour {
     private Vector3 diceStartPos;
     private Vector3 diceStartRot;
     public AudioClip diceSound;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class Forge : MonoBehavior {
+public class Forge : MonoBehaviour {
     public Light lightsource;
     private float intens = 0;
     public AudioClip fireSound;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Gambler : MonoBehavior {
+public class Gambler : MonoBehaviour {
     public Transform hand1;
     public Vector3 hand1pos;
 

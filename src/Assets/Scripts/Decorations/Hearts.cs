@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 
-public class Hearts : MonoBehavior {
+public class Hearts : MonoBehaviour {
     public Image[] curtain;
     public GameObject[] heartParticles;
     private int counter;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class LeopardScript : MonoBehavior {
+public class LeopardScript : MonoBehaviour {
     public Animator leoAnimator;
     private Vector3 startPos;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class SpaceScript : MonoBehavior {
+public class SpaceScript : MonoBehaviour {
 	private float offset;
 	private float camspeed = .2f;
 	private float nebulaspeed = .01f;

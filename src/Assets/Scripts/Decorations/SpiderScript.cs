@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 
-public class SpiderScript : MonoBehavior {
+public class SpiderScript : MonoBehaviour {
     public Sprite[] spiderSprites;
     public Image[] spiderImages;
     private Vector3[] spiderSpawnSpots = new Vector3[4];

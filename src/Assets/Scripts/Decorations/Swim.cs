@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Swim : MonoBehavior {
+public class Swim : MonoBehaviour {
     public ParticleSystem[] fish;
 
     void Start() {

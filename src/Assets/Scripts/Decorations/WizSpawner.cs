@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class WizSpawner : MonoBehavior {
+public class WizSpawner : MonoBehaviour {
     public GameObject wizard;
 	private GameObject ourWiz;
 

@@ -1,0 +1,10 @@
+namespace GameEnums
+{
+    public enum BonusType
+    {
+        Time,
+        Moves,
+        Cubos,
+        XP
+    }
+}

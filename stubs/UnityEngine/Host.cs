@@ -1,0 +1,74 @@
+// Part of the stand-in for the Unity engine: the Host, which drives the player loop for the start and the tests.
+using System;
+
+namespace UnityEngine
+{
+    public static class Host
+    {
+        public const float FrameTime = 1f / 30f;
+
+        // Destroys every object without callbacks and clears time, input, resources, invokes,
+        // coroutines, the quit flag and the Random seed; reloads PlayerPrefs from CUBIQ_DATA.
+        public static void Reset()
+        {
+            Engine.Reset();
+            Input.Reset();
+            Resources.Clear();
+            Application.quit = false;
+            Application.lastURL = null;
+            Time.timeScale = 1f;
+            Screen.SetResolution(1080, 1920, false);
+            Random.Reseed();
+            GUILayout.labels.Clear();
+            PlayerPrefs.Load();
+        }
+
+        // Runs build() without waking anything, then wakes the active objects as a scene load does.
+        public static void LoadScene(Action build)
+        {
+            Engine.deferWake = true;
+            try { build(); }
+            finally { Engine.deferWake = false; }
+            Engine.WakeAll();
+        }
+
+        public static void Frame() => Engine.Frame();
+
+        // Frames until `seconds` of (unscaled) game time have passed, or the game quits.
+        public static void Run(float seconds)
+        {
+            double end = Engine.unscaledTime + seconds - 1e-6;
+            while (Engine.unscaledTime < end && !HasQuit) Engine.Frame();
+        }
+
+        public static void SetMouse(Vector3 screenPosition, bool held, bool down, bool up)
+        {
+            Input.pos = screenPosition;
+            Input.nextHeld = held; Input.nextDown = down; Input.nextUp = up;
+        }
+
+        public static void PressKey(KeyCode key) => Input.nextKeys.Add(key);
+
+        public static void TypeText(string text)
+        {
+            Input.nextText += text;
+            foreach (char ch in text.ToLowerInvariant())
+                if (ch >= 'a' && ch <= 'z' || ch >= '0' && ch <= '9' || ch == ' ')
+                    Input.nextKeys.Add(ch >= 'a' ? KeyCode.A + (ch - 'a') : ch == ' ' ? KeyCode.Space : KeyCode.Alpha0 + (ch - '0'));
+        }
+
+        public static void SendMouseDown(GameObject go) => Engine.SendMouse(go, "OnMouseDown");
+        public static void SendMouseUp(GameObject go) => Engine.SendMouse(go, "OnMouseUp");
+
+        // Resources.Load(path) returns obj; a GameObject becomes an asset (a prefab): out of the scene, not updated.
+        public static void RegisterResource(string path, Object obj)
+        {
+            if (obj is GameObject go && !go.isAsset) { go.transform.SetParentRaw(null); Engine.MakeAsset(go); }
+            Resources.registered[path] = obj;
+        }
+
+        public static void Seed(int seed) => Random.Seed(seed);
+        public static bool HasQuit => Application.quit;
+        public static string LastOpenedURL => Application.lastURL;
+    }
+}
