@@ -1,5 +1,10 @@
 // Part of the stand-in for the Unity engine: the Host, which drives the player loop for the start and the tests.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -7,7 +12,7 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 30f;
 
-        // Destroys every object without callbacks and clears time, input, resources, invokes,
+        // Destroys every object without callbacks, restarts the game's statics and clears time, input, resources, invokes,
         // coroutines, the quit flag and the Random seed; reloads PlayerPrefs from CUBIQ_DATA.
         public static void Reset()
         {
@@ -21,6 +26,44 @@ namespace UnityEngine
             Random.Reseed();
             GUILayout.labels.Clear();
             PlayerPrefs.Load();
+            RestartStatics();
+        }
+
+        // A new start of the player: the statics of the game's and the plugins' code back as at program start
+        // (their values, and the contents of the lists and dictionaries they started with), taken at the first Reset.
+        static List<(FieldInfo field, object value, object[] contents)> starts;
+
+        static void RestartStatics()
+        {
+            if (starts == null)
+            {
+                starts = new List<(FieldInfo, object, object[])>();
+                foreach (string name in new[] { "Plugins", "Assembly-CSharp" })
+                {
+                    Assembly assembly;
+                    try { assembly = Assembly.Load(name); } catch (System.IO.FileNotFoundException) { continue; }
+                    foreach (var type in assembly.GetTypes())
+                    {
+                        if (type.ContainsGenericParameters) continue;
+                        RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                        foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        {
+                            if (field.IsLiteral || field.IsInitOnly) continue;
+                            object value = field.GetValue(null);
+                            object[] contents = value is IList list && !list.IsFixedSize ? list.Cast<object>().ToArray()
+                                : value is IDictionary map ? map.Cast<DictionaryEntry>().Cast<object>().ToArray() : null;
+                            starts.Add((field, value, contents));
+                        }
+                    }
+                }
+                return;
+            }
+            foreach (var (field, value, contents) in starts)
+            {
+                if (value is IList list && contents != null) { list.Clear(); foreach (object item in contents) list.Add(item); }
+                else if (value is IDictionary map) { map.Clear(); foreach (DictionaryEntry entry in contents) map.Add(entry.Key, entry.Value); }
+                field.SetValue(null, value);
+            }
         }
 
         // Runs build() without waking anything, then wakes the active objects as a scene load does.
