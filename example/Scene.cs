@@ -494,7 +494,8 @@ namespace Cubiq {
             shop.cuboDisplayAmountShop = Txt("shop cubos", ui.transform, -2.5f, 4);
             shop.cuboDisplayAmountGame = main.cuboAmount;
             GameObject grid = Go("card grid", ui.transform);
-            grid.AddComponent<RectTransform>();
+            // the grid's size: 3 cards across, 5 down, 1.5 apart (DynamicGridLayoutGroup fits its cells to it)
+            grid.AddComponent<RectTransform>().sizeDelta = new Vector2(4.5f, 7.5f);
             grid.AddComponent<GridLayoutGroup>();
             shop.cards = Each(ShopItems.Length, i => Card("Shop Card " + i, grid.transform, -1.5f + i % 3 * 1.5f, 3 - i / 3 * 1.5f, shop.gameObject));
             DynamicGridLayoutGroup dyn = grid.AddComponent<DynamicGridLayoutGroup>();

@@ -8,7 +8,13 @@ namespace UnityEngine
 {
     public class WWW : IDisposable
     {
-        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = true }) { Timeout = TimeSpan.FromSeconds(10) };
+        // the http_proxy setting as it is at each request (.NET's own default proxy reads it only once a process)
+        static HttpClient Client()
+        {
+            string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
+            var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), Proxy = string.IsNullOrEmpty(proxy) ? null : new System.Net.WebProxy(proxy) };
+            return new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+        }
         readonly int made = Engine.frameStarts;
 
         public string url { get; }
@@ -22,6 +28,7 @@ namespace UnityEngine
             this.url = url;
             try
             {
+                using var client = Client();
                 using var resp = client.GetAsync(url).GetAwaiter().GetResult();
                 bytes = resp.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 text = System.Text.Encoding.UTF8.GetString(bytes);
