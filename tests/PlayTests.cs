@@ -1,0 +1,439 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Opencoding.Console;
+using Soomla.Store;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+namespace Cubiq.Tests {
+    // Jobs 5–13: a stage played through as a player of the example's scene plays it.
+    public class PlayTests {
+        static readonly string[] Dirs = { "left", "right", "up", "down" };
+        // the side of a cube that a swipe turns to the front (the front looks along -z)
+        static readonly Vector3[] From = { new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, -1, 0), new Vector3(0, 1, 0) };
+
+        // a new start of the game (its dice seeded, so that a run repeats), on to the get-ready screen of the stage
+        static Player Ready(int stage, string data = null) {
+            var player = new Player(data);
+            Host.Seed(stage + 1000);
+            player.Do("wait 20", "tap New Game", "wait 4", stage > 1 ? "press main CheatUnlockAllStages" : "wait 0", "tap stage " + stage, "tap Play", "wait 15");
+            return player;
+        }
+
+        static Player Play(int stage, string data = null) {
+            Player player = Ready(stage, data);
+            player.Do("press Play startPlay true", "wait 15");
+            return player;
+        }
+
+        static int Number(string shown, string label) {
+            string line = shown.Split('\n').Last(l => l.StartsWith(label));
+            return int.Parse(new string(line.Substring(label.Length).TakeWhile(char.IsDigit).ToArray()));
+        }
+
+        static int Balance(string item) { return StoreInventory.GetItemBalance(item); }
+
+        // what the debug console says of a stat
+        static int Stat(Player player, string stat) {
+            player.Do("console ShowStatProgress \"" + stat + "\"");
+            string said = DebugConsole.Lines.Last(l => l.StartsWith("Locally stored value for " + stat));
+            return int.Parse(said.Substring(said.LastIndexOf(' ') + 1).TrimEnd('.'));
+        }
+
+        static bool Rest() { return mainScript.instance.canInteract && !mainScript.instance.beingDestroyed; }
+
+        // until the cubes have rested for a second
+        static void Settle(Player player) {
+            for (int i = 0, still = 0; i < 100 && still < 5; i++) {
+                player.Do("wait 0.2");
+                still = Rest() ? still + 1 : 0;
+            }
+        }
+
+        // the cube in the middle of the wall (cubes keep their names, not their places)
+        static string Middle() {
+            GameObject[] cubes = GameObject.FindGameObjectsWithTag("cubi");
+            var middle = new Vector3(cubes.Average(c => c.transform.position.x), cubes.Average(c => c.transform.position.y), 0);
+            return cubes.OrderBy(c => (c.transform.position - middle).sqrMagnitude).First().name;
+        }
+
+        // until the screen shows the text (or some seconds have gone)
+        static string Await(Player player, string text, float seconds = 10) {
+            string shown = player.Show();
+            for (float t = 0; t < seconds && !shown.Contains(text); t += 0.5f) {
+                shown = player.Do("wait 0.5", "show");
+            }
+            return shown;
+        }
+
+        // the colour a cube shows toward a side of the world (its sides by colour: -x, +x, +z, +y, -y, -z)
+        static int Colour(GameObject cube, Vector3 side) {
+            Vector3 v = Quaternion.Inverse(cube.transform.rotation) * side;
+            return v.x < -0.5f ? 0 : v.x > 0.5f ? 1 : v.z > 0.5f ? 2 : v.y > 0.5f ? 3 : v.y < -0.5f ? 4 : 5;
+        }
+
+        // how far the colour's meter is filled (full at 2π)
+        static float Meter(int colour) {
+            return GameObject.Find("meter " + colour).GetComponent<Renderer>().material.GetFloat("_ClippingAngle");
+        }
+
+        // what a player looking at the wall swipes; one seeking combos looks for cubes falling into a line
+        static string Move(bool combo) {
+            GameObject[] cubes = GameObject.FindGameObjectsWithTag("cubi");
+            float left = cubes.Min(c => c.transform.position.x), top = cubes.Max(c => c.transform.position.y);
+            var cell = new GameObject[5, 5];
+            var shown = new int[5, 5];
+            foreach (GameObject c in cubes) {
+                int col = Mathf.RoundToInt((c.transform.position.x - left) / 1.1f), row = Mathf.RoundToInt((top - c.transform.position.y) / 1.1f);
+                if (row > 4 || col > 4 || cell[row, col] != null) {
+                    return null; // cubes still falling
+                }
+                cell[row, col] = c;
+                shown[row, col] = Colour(c, new Vector3(0, 0, -1));
+            }
+            string move;
+            Best(cell, shown, Enumerable.Range(0, 6).Select(Meter).ToArray(), combo ? 1000 : 1, 1, -1, out move);
+            return move;
+        }
+
+        // the swipe that lines up most of the emptiest meter's colour; failing that, one after which another does
+        static float Best(GameObject[,] cell, int[,] shown, float[] meters, float falls, int ahead, int skip, out string move) {
+            move = null;
+            float best = 0;
+            for (int i = 0; i < 100; i++) {
+                int r = i / 20, c = i / 4 % 5, d = i % 4;
+                if (r * 5 + c == skip) {
+                    continue;
+                }
+                int was = shown[r, c], colour = shown[r, c] = Colour(cell[r, c], From[d]), lined = Lined(shown, r, c);
+                float gain = lined == 0 ? 0 : (meters[colour] < 6.28f ? 100 - 10 * meters[colour] + lined : lined) + falls * Cascade(shown);
+                if (gain == 0 && ahead > 0) {
+                    gain = Best(cell, shown, meters, falls, ahead - 1, r * 5 + c, out _) / 10;
+                }
+                if (gain > best) {
+                    best = gain;
+                    move = "swipe " + cell[r, c].name + " " + Dirs[d];
+                }
+                shown[r, c] = was;
+            }
+            return best;
+        }
+
+        // how many cubes line up with [r, c]: three or more in its row, in its column
+        static int Lined(int[,] shown, int r, int c) {
+            int k = shown[r, c], a = c, b = c, u = r, v = r;
+            while (a > 0 && shown[r, a - 1] == k) a--;
+            while (b < 4 && shown[r, b + 1] == k) b++;
+            while (u > 0 && shown[u - 1, c] == k) u--;
+            while (v < 4 && shown[v + 1, c] == k) v++;
+            return (b - a >= 2 ? b - a + 1 : 0) + (v - u >= 2 ? v - u + 1 : 0);
+        }
+
+        // cubes that line up once the lined-up ones have burst and those above have fallen into their places
+        static int Cascade(int[,] shown) {
+            var fallen = new int[5, 5];
+            for (int c = 0; c < 5; c++) {
+                int to = 4;
+                for (int r = 4; r >= 0; r--) {
+                    if (Lined(shown, r, c) == 0) {
+                        fallen[to--, c] = shown[r, c];
+                    }
+                }
+                for (; to >= 0; to--) {
+                    fallen[to, c] = -1 - to * 5 - c; // new cubes, of colours not known yet
+                }
+            }
+            int lined = 0;
+            for (int i = 0; i < 25; i++) {
+                lined += fallen[i / 5, i % 5] >= 0 && Lined(fallen, i / 5, i % 5) > 0 ? 1 : 0;
+            }
+            return lined;
+        }
+
+        // swipes lined-up colours whenever the cubes rest, looking at the screen every step, until done with what it shows
+        static string PlayUntil(Player player, Func<string, bool> done, bool combo = false, int steps = 1000) {
+            string shown = player.Show();
+            for (int i = 0; i < steps && !done(shown); i++) {
+                string move = Rest() ? Move(combo) : null;
+                shown = player.Do(move ?? "wait 0.2", move != null ? "wait 1" : "wait 0", "show");
+            }
+            return shown;
+        }
+
+        // what a chest's words give: the store item and how many
+        static readonly string[][] Loot = {
+            new[] { "cubo booster", "ComboCuboBonus" }, new[] { "time booster", "ComboTimeBonus" }, new[] { "move booster", "ComboMoveBonus" },
+            new[] { "xp booster", "ComboXPBonus" }, new[] { "Cubo", "CurrencyCubo" }, new[] { "bomb", "Bomb" }, new[] { "nuke", "Nuke" } };
+
+        static bool Fireworks() {
+            return UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name.StartsWith("firework"));
+        }
+
+        [Fact]
+        public void StageCompleteFireworksCountTimeAndMovesIntoScoreSubmitItAndGoOn() {
+            Player player = Play(1);
+            PlayUntil(player, shown => Fireworks());
+            Assert.True(Fireworks());
+
+            string complete = Await(player, "bonus: Time Bonus: ", 30);
+            Assert.Contains("stage title: Stage Complete", complete);
+            Assert.Contains("next stage: Next Stage: Chemistry: 2/10", complete);
+            int score = Number(complete, "total points: Score: ");
+            int bonus = Number(complete, "bonus: Time Bonus: ") + Number(complete, "bonus2: Moves Bonus: ");
+            Assert.True(bonus > 0);
+
+            string counted = player.Do("wait 30", "show");
+            Assert.Contains("total points: Score: " + (score + bonus), counted);
+            Assert.Contains("bonus: Time Bonus: 0", counted);
+            float xp = ObscuredPrefs.GetFloat("XP");
+            Assert.True(xp > 0);
+            Assert.Contains(mainScript.instance.leaderBoard, e => e.name == mainScript.instance.playername && e.score == Mathf.RoundToInt(xp).ToString());
+
+            string next = player.Do("press Play startPlay true", "wait 10", "show");
+            Assert.Contains("stage number: 2 / 10", next);
+            Assert.InRange(Number(next, "time UI: "), 100, 109);
+        }
+
+        [Fact]
+        public void GameOverShowsFinalScoreSubmitsItAndContinueAfterAnAdRetryPlaysOn() {
+            Player player = Play(1);
+            PlayUntil(player, shown => !shown.Contains("score UI: 0 PTS"));
+            string over = player.Do("console LowTimer", "wait 30", "show");
+            int score = Number(over, "score UI: ");
+            Assert.Contains("Game Over: Game Over", over);
+            Assert.Contains("final score: Final Score: " + score, over);
+            Assert.Contains("time UI: 0", over);
+            Assert.Contains(mainScript.instance.leaderBoard, e => e.name == mainScript.instance.playername);
+
+            Advertisement.TestResult = ShowResult.Failed;
+            string failed = player.Do("press Continue ShowAdContinue", "wait 5", "show");
+            Assert.Contains("ad retry message: The ad did not finish. Try again?", failed);
+            Assert.Contains("time UI: 0", failed);
+
+            Advertisement.TestResult = ShowResult.Finished;
+            string resumed = player.Do("press Retry Ad RetryAd", "wait 15", "show");
+            Assert.DoesNotContain("ad retry message", resumed);
+            Assert.DoesNotContain("Game Over", resumed);
+            Assert.Contains("score UI: " + score / 2 + " PTS", resumed);
+            Assert.Contains("moves UI: 120", resumed);
+            Assert.InRange(Number(resumed, "time UI: "), 110, 119);
+        }
+
+        [Fact]
+        public void BackCubeAndEscapeLeaveForTheMenuAndResumeGoesOn() {
+            Player player = Play(1);
+            Settle(player);
+            string menu = player.Do("tap back cube", "wait 10", "show");
+            Assert.Contains("New Game: New Game", menu);
+            int time = Number(menu, "time UI: ");
+            Assert.Contains("time UI: " + time, player.Do("wait 10", "show"));
+
+            string back = player.Do("tap Resume", "wait 8", "show");
+            Assert.DoesNotContain("New Game: New Game", back);
+            Assert.InRange(Number(back, "time UI: "), time - 8, time - 3);
+
+            Settle(player);
+            string escaped = player.Do("key Escape", "wait 10", "show");
+            Assert.Contains("New Game: New Game", escaped);
+            Assert.DoesNotContain("New Game: New Game", player.Do("tap Resume", "wait 8", "show"));
+        }
+
+        [Fact]
+        public void TutorialShowsStepsAndSwipesThenThePlayerFinishesItFor10CubosThen1() {
+            var player = new Player();
+            Host.Seed(1000);
+            Assert.Contains("stage info: Tutorial", player.Do("wait 20", "tap New Game", "wait 4", "show"));
+            string step1 = player.Do("tap Play", "wait 12", "show");
+            Assert.Contains("tutorial step 1: Swipe a cube to turn it", step1);
+            for (int i = 0; i < 25; i++) {
+                Assert.Equal(i % 6, Colour(GameObject.Find("cubi " + i), new Vector3(0, 0, -1)));
+            }
+            Assert.Contains("tutorial step 2: Three or more cubes", Await(player, "tutorial step 2"));
+            string step3 = Await(player, "tutorial step 3");
+            Assert.Contains("tutorial step 3: Bursting cubes fill the meter", step3);
+            Assert.Contains("moves UI: 120", step3);
+            Assert.DoesNotContain("score UI: 0 PTS", step3);
+            Assert.Contains("tutorial step 4: Your turn!", Await(player, "tutorial step 4"));
+
+            string bag = PlayUntil(player, shown => shown.Contains("bag amount"));
+            Assert.Contains("bag amount: You received 10 Cubos!", bag);
+            Assert.Equal(10, Balance("CurrencyCubo"));
+            player.Do("tap reward bag", "wait 10");
+            Assert.Equal("True", PlayerPrefs.GetString("tutPlayed"));
+
+            // the next start picks stage 1; the tutorial played again gives 1 Cubo
+            var again = new Player(player.Data);
+            Assert.Contains("stage info: Stage 1: Chemistry", again.Do("wait 20", "tap New Game", "wait 4", "show"));
+            again.Do("tap stage 0", "tap Play", "wait 30", "press main CheatFillMeters");
+            string once = Await(again, "bag amount", 30);
+            Assert.Contains("bag amount: You received 1 Cubo!", once);
+            Assert.Equal(11, Balance("CurrencyCubo"));
+        }
+
+        [Fact]
+        public void ShopShowsCardsSellsForAdCubosAndItsDoublerAddsTime() {
+            var player = new Player();
+            string shop = player.Do("wait 40", "tap Shop", "show");
+            Assert.Contains("shop cubos: 0", shop);
+            Assert.Contains("item name: Combo Time Bonus\nitem price: 5\nitem description: Combos award extra seconds", shop);
+            Assert.Contains("item name: Tripler\nitem price: $2.99", shop);
+            Assert.DoesNotContain("New Game: New Game", shop);
+
+            Assert.Contains("confirm price: Watch", player.Do("press Shop Card 9 buttonclicked 9", "show"));
+            Assert.Contains("shop cubos: 10", player.Do("press confirm Button buyItem", "show"));
+            string bought = player.Do("press Shop Card 0 buttonclicked 0", "press confirm Button buyItem", "show");
+            Assert.Contains("shop cubos: 5", bought);
+            Assert.Equal(1, Balance("ComboTimeBonus"));
+
+            StoreInventory.GiveItem("CurrencyCubo", 500);
+            string doubled = player.Do("press Shop Card 6 buttonclicked 6", "press confirm Button buyItem", "wait 1", "show");
+            Assert.Contains("shop cubos: 5", doubled);
+            Assert.Contains("doubler time: 59m", doubled);
+            Assert.Equal(0, Balance("Doubler1Hour"));
+
+            string closed = player.Do("press Close Shop ToggleShop", "show");
+            Assert.DoesNotContain("shop cubos", closed);
+            Assert.Contains("New Game: New Game", closed);
+        }
+
+        [Fact]
+        public void ShopBuysNothingWithTooFewCubosUnpaidMoneyOrASkippedAd() {
+            var player = new Player();
+            string poor = player.Do("wait 40", "tap Shop", "press Shop Card 4 buttonclicked 4", "press confirm Button buyItem", "show");
+            Assert.Contains("cubo popup text: Not enough Cubos!", poor);
+            Assert.Equal(0, Balance("Bomb"));
+
+            string unpaid = player.Do("press Close Popup ToggleCuboPopup false", "press Shop Card 10 buttonclicked 10", "press Shop Card 11 buttonclicked 11", "show");
+            Assert.DoesNotContain("cubo popup text", unpaid);
+            Assert.Equal(0, Balance("Tripler"));
+            Assert.Equal(0, Balance("CurrencyCubo"));
+
+            Advertisement.TestResult = ShowResult.Skipped;
+            string skipped = player.Do("press Shop Card 9 buttonclicked 9", "press confirm Button buyItem", "show");
+            Assert.Contains("ad retry message: The ad did not finish. Try again?", skipped);
+            Assert.Contains("shop cubos: 0", skipped);
+            Assert.Equal(0, Balance("CurrencyCubo"));
+        }
+
+        [Fact]
+        public void BoostersChosenOnGetReadyAreUsedAtStartAndComboBonusesRiseToTheirCounters() {
+            Player player = Ready(1);
+            StoreInventory.GiveItem("ComboTimeBonus", 2);
+            StoreInventory.GiveItem("ComboMoveBonus", 1);
+            string ready = player.Do("press Time Booster ActivateBooster 2", "press Moves Booster ActivateBooster 1", "press Time Auto ToggleAutoEnable 2", "show");
+            Assert.Contains("Time amount: 2", ready);
+            Assert.Contains("Moves amount: 1", ready);
+            Assert.Equal(1, PlayerPrefs.GetInt("autoBooster: 2"));
+            player.Do("press Play startPlay true", "wait 15");
+            Assert.Equal(1, Balance("ComboTimeBonus"));
+            Assert.Equal(0, Balance("ComboMoveBonus"));
+
+            int moves = 120;
+            string combo = PlayUntil(player, shown => { int now = Number(shown, "moves UI: "); bool up = now > moves; moves = now; return up; }, true);
+            Assert.Matches("combo text: .*ombo!", combo);
+            player.Do("wait 6");
+            SpriteFont[] risen = UnityEngine.Object.FindObjectsOfType<SpriteFont>().Where(f => f.text.StartsWith("+")).ToArray();
+            foreach (string counter in new[] { "time UI", "moves UI" }) {
+                Vector3 at = GameObject.Find(counter).transform.position;
+                Assert.Contains(risen, f => Mathf.Abs(f.transform.position.x - at.x) < 0.1f && f.transform.position.y >= at.y);
+            }
+
+            // the time booster set to auto-enable is used again by the next start without choosing it
+            Play(1, player.Data);
+            Assert.Equal(0, Balance("ComboTimeBonus"));
+        }
+
+        [Fact]
+        public void BombBurstsTheCubeAndItsNeighboursNukeAllEachUsingOne() {
+            Player player = Play(1);
+            StoreInventory.GiveItem("Bomb", 1);
+            StoreInventory.GiveItem("Nuke", 1);
+            Settle(player);
+            Assert.Contains("bomb amount: 1\nnuke amount: 1", player.Show());
+            int burst = Stat(player, "Destroyed Cubes");
+
+            player.Do("press Bomb UseBomb", "tap " + Middle(), "wait 4.5");
+            Assert.Equal(burst + 9, Stat(player, "Destroyed Cubes"));
+            Assert.Contains("bomb amount: 0", player.Show());
+            Settle(player);
+            burst = Stat(player, "Destroyed Cubes");
+            player.Do("press Nuke UseNuke", "wait 4.5");
+            Assert.Equal(burst + 25, Stat(player, "Destroyed Cubes"));
+            Assert.Contains("nuke amount: 0", player.Show());
+            Assert.Equal(1, Stat(player, "Bombs Used"));
+            Assert.Equal(1, Stat(player, "Nukes Used"));
+        }
+
+        [Fact]
+        public void BombAndNukeDoNothingWithNoneInStock() {
+            Player player = Play(1);
+            Settle(player);
+            int burst = Stat(player, "Destroyed Cubes");
+            Vector3 cube = GameObject.Find("cubi 12").transform.position;
+            string shown = player.Do("press Bomb UseBomb", "tap cubi 12", "press Nuke UseNuke", "wait 4.5", "show");
+            Assert.Contains("bomb amount: 0\nnuke amount: 0", shown);
+            Assert.Equal(cube, GameObject.Find("cubi 12").transform.position);
+            Assert.Equal(burst, Stat(player, "Destroyed Cubes"));
+            Assert.Equal(0, Stat(player, "Bombs Used") + Stat(player, "Nukes Used"));
+        }
+
+        [Fact]
+        public void AfterTheLastSubstageTwoRewardChestsOpenToTheirLootAndScoreTurnsToXp() {
+            Player player = Play(6);
+            for (int substage = 1; substage <= 10; substage++) {
+                Assert.Null(GameObject.Find("chest 2"));
+                player.Do("press main CheatFillMeters", "wait 40", substage < 10 ? "press Play startPlay true" : "wait 0", "wait 10");
+            }
+            Assert.Null(GameObject.Find("chest 1"));
+            string opened = player.Do("tap chest 2", "tap chest 3", "wait 2", "show");
+            var expected = new Dictionary<string, int>();
+            int minutes = 0;
+            foreach (string chest in new[] { "chest 2 amount: You got ", "chest 3 amount: You got " }) {
+                string said = opened.Split('\n').Single(l => l.StartsWith(chest)).Substring(chest.Length);
+                if (said.StartsWith("a ")) {
+                    Assert.EndsWith(" minute doubler!", said);
+                    minutes += Number(said, "a ");
+                } else {
+                    string item = Loot.First(l => said.Contains(l[0]))[1];
+                    expected[item] = expected.GetValueOrDefault(item) + Number(said, "");
+                }
+            }
+            foreach (var loot in expected) {
+                Assert.Equal(loot.Value, Balance(loot.Key));
+            }
+            Assert.Equal(minutes > 0, opened.Contains("doubler time: "));
+            // a touch ends the stage: back in the menu, a level up from the score
+            string end = player.Do("wait 5", "tap chest 2", "wait 15", "show");
+            Assert.Contains("New Game: New Game", end);
+            Assert.True(Number(end, "level UI: " + mainScript.instance.playername + " - Level ") > 1);
+        }
+
+        [Fact]
+        public void DoublerShowsItsTimeLeftAndDoublesXpTheBoughtTriplerTriplesIt() {
+            var player = new Player();
+            player.Do("wait 40");
+            StoreInventory.GiveItem("CurrencyCubo", 500);
+            player.Do("tap Shop", "press Shop Card 6 buttonclicked 6", "press confirm Button buyItem");
+            Billing.PayNextPurchase();
+            string bought = player.Do("press Shop Card 10 buttonclicked 10", "wait 1", "show");
+            Assert.Contains("doubler time: 59m", bought);
+            Assert.True(StoreInventory.NonConsumableItemExists("Tripler"));
+
+            // both kept: the game started again plays with six times the XP, three times once the doubler is gone
+            player = Play(1, player.Data);
+            Assert.Contains("doubler time: 59m", player.Show());
+            foreach (int times in new[] { 6, 3 }) {
+                float xp = ObscuredPrefs.GetFloat("XP");
+                int burst = Stat(player, "Destroyed Cubes");
+                PlayUntil(player, shown => ObscuredPrefs.GetFloat("XP") > xp);
+                Settle(player);
+                Assert.True(ObscuredPrefs.GetFloat("XP") > xp);
+                Assert.Equal(times * (Stat(player, "Destroyed Cubes") - burst), ObscuredPrefs.GetFloat("XP") - xp);
+                Assert.DoesNotContain("doubler time: ", player.Do("console DisableDoubler", "show"));
+            }
+        }
+    }
+}
