@@ -18,7 +18,7 @@ namespace Cubiq.Tests {
         // a new start of the game (its dice seeded, so that a run repeats), on to the get-ready screen of the stage
         static Player Ready(int stage, string data = null) {
             var player = new Player(data);
-            Host.Seed(stage + 1000);
+            Host.Seed(stage);
             player.Do("wait 20", "tap New Game", "wait 4", stage > 1 ? "press main CheatUnlockAllStages" : "wait 0", "tap stage " + stage, "tap Play", "wait 15");
             return player;
         }
@@ -201,7 +201,8 @@ namespace Cubiq.Tests {
         public void GameOverShowsFinalScoreSubmitsItAndContinueAfterAnAdRetryPlaysOn() {
             Player player = Play(1);
             PlayUntil(player, shown => !shown.Contains("score UI: 0 PTS"));
-            string over = player.Do("console LowTimer", "wait 30", "show");
+            player.Do("console LowTimer");
+            string over = Await(player, "Continue label", 40);
             int score = Number(over, "score UI: ");
             Assert.Contains("Game Over: Game Over", over);
             Assert.Contains("final score: Final Score: " + score, over);
@@ -244,7 +245,7 @@ namespace Cubiq.Tests {
         [Fact]
         public void TutorialShowsStepsAndSwipesThenThePlayerFinishesItFor10CubosThen1() {
             var player = new Player();
-            Host.Seed(1000);
+            Host.Seed(0);
             Assert.Contains("stage info: Tutorial", player.Do("wait 20", "tap New Game", "wait 4", "show"));
             string step1 = player.Do("tap Play", "wait 12", "show");
             Assert.Contains("tutorial step 1: Swipe a cube to turn it", step1);
