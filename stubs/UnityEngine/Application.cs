@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine: Application, Screen, SystemInfo, Handheld, TouchScreenKeyboard, Debug, Random.
 using System;
+using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -46,6 +47,8 @@ namespace UnityEngine
             if (quit) return;
             quit = true;
             Engine.SendAll("OnApplicationQuit");
+            // the player closes: every object is disabled and destroyed
+            foreach (var go in Engine.objects.Where(g => g.transform.parent == null).ToArray()) Engine.DestroyNow(go);
         }
         public static void OpenURL(string url)
         {
