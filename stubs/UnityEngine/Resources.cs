@@ -15,15 +15,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> registered = new();
         static readonly Dictionary<(string, Type), Object> cache = new();
 
-        static string Folder
-        {
-            get
-            {
-                string f = Path.Combine(AppContext.BaseDirectory, "Resources");
-                string alt = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
-                return Directory.Exists(f) || !Directory.Exists(alt) ? f : alt;
-            }
-        }
+        static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
         static string Last(string path) => path.Substring(path.LastIndexOf('/') + 1);
 
         internal static void Clear() { registered.Clear(); cache.Clear(); }
