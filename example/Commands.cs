@@ -35,8 +35,9 @@ namespace Cubiq {
                     case "swipe": Swipe(rest); break;
                     case "press": Press(rest, output); break;
                     case "key": Host.PressKey(Enum.Parse<KeyCode>(rest, true)); Host.Frame(); break;
-                    case "type": Host.TypeText(rest); Host.Frame(); break;
+                    case "type": foreach (char c in rest) { Host.TypeText(c.ToString()); Host.Frame(); } break;
                     case "console": Opencoding.Console.DebugConsole.RunCommand(rest); Host.Frame(); break;
+                    case "screen": Resolution(rest); break;
                     case "show": Show(output); break;
                     default: throw new ArgumentException("unknown command '" + command + "'");
                 }
@@ -206,11 +207,44 @@ namespace Cubiq {
             return value != null;
         }
 
-        // what is on the screen: each active text with its object's name
+        static void Resolution(string rest) {
+            string[] size = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (size.Length != 2) {
+                throw new ArgumentException("screen W H");
+            }
+            Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), false);
+        }
+
+        // what is on the screen: each active text with its object's name, the labels drawn in OnGUI, and the wall
         static void Show(TextWriter output) {
             foreach (Text t in Object.FindObjectsOfType<Text>()) Line(output, t.gameObject.name, t.text);
             foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) Line(output, t.gameObject.name, t.text);
             foreach (SpriteFont t in Object.FindObjectsOfType<SpriteFont>()) Line(output, t.gameObject.name, t.text);
+            foreach (string label in GUILayout.Labels) Line(output, "label", label);
+            Wall(output);
+        }
+
+        // the wall as checkGrid reads it: the cube in each grid cell and the colour it faces, top row first
+        static void Wall(TextWriter output) {
+            FieldInfo cubes = typeof(mainScript).GetField("cubiInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+            Array info = mainScript.instance == null || !mainScript.instance.gameInProgress ? null : (Array)cubes.GetValue(mainScript.instance);
+            if (info == null) {
+                return;
+            }
+            string[,] wall = new string[5, 5];
+            foreach (gridScript cell in Object.FindObjectsOfType<gridScript>()) {
+                object cube = cell.cubiLoaded < 0 ? null : info.GetValue(cell.cubiLoaded);
+                wall[cell.horizontal - 1, cell.vertical - 1] = cube == null ? "-" : ((GameObject)Field(cube, "cubiGo")).name + " " + (GameEnums.CubeColor)(int)Field(cube, "colorFacing");
+            }
+            for (int row = 0; row < 5; row++) {
+                string[] cells = new string[5];
+                for (int column = 0; column < 5; column++) cells[column] = wall[row, column];
+                output.WriteLine("wall row " + (row + 1) + ": " + string.Join(", ", cells));
+            }
+        }
+
+        static object Field(object target, string name) {
+            return target.GetType().GetField(name).GetValue(target);
         }
 
         static void Line(TextWriter output, string name, string text) {

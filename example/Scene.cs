@@ -315,7 +315,6 @@ namespace Cubiq {
             backdropscript backdrop = Obj("backdrop", m, 0, -3).AddComponent<backdropscript>();
             backdrop.enemy = Go("enemy", m, 0, -4);
 
-            // the New Game cube is up from the start: touching it also ends the splash
             GameObject newGameGO = Obj("New Game", m, 0, 1.6f, "New Game");
             newGame ng = newGameGO.AddComponent<newGame>();
             ng._mainScrpt = main;
@@ -343,7 +342,7 @@ namespace Cubiq {
             splash.prisaviaLogo = logo;
             splash.bigCube = bigCube;
             splash.shopLogoGO = shopLogo;
-            splash.cubeButtons = new GameObject[] { resumeGO, shopButton, settings, achievements, credits };
+            splash.cubeButtons = new GameObject[] { newGameGO, resumeGO, shopButton, settings, achievements, credits };
             splash.splashSounds = Arts<AudioClip>("sfx", "logo", "button drop", "sparkle", "big cube", "fade");
             splash.splashCam = menuCam;
             splash._mainScrpt = main;
@@ -645,7 +644,7 @@ namespace Cubiq {
                     break;
                 case "dice":
                     GameObject die = Go("die", d, -2, 0, 5);
-                    die.AddComponent<Rigidbody>();
+                    die.AddComponent<Rigidbody>().useGravity = false;
                     die.AddComponent<Dice>().diceSound = Clip("dice");
                     Gambler gambler = Go("gambler", d, 2, -1).AddComponent<Gambler>();
                     gambler.hand1 = Go("hand", gambler.transform, 0.5f, 0.2f).transform;

@@ -50,11 +50,10 @@ namespace Cubiq.Tests {
                 "press confirm Button buyItem", "wait 1");
         }
 
-        // swipes cube after cube until some burst and score
+        // swipes what lines up until some cubes burst and score
         static void ScoreSomePoints(Player player) {
-            string[] ways = { "left", "up", "right", "down" };
             for (int i = 0; i < 100 && mainScript.instance.score == 0; i++) {
-                player.Do("swipe cubi " + (i * 7 % 25) + " " + ways[i / 25], "wait 1");
+                player.Do(player.Match()?.swipe ?? "wait 1", "wait 1");
             }
             Assert.NotEqual(0, mainScript.instance.score);
         }
@@ -99,10 +98,9 @@ namespace Cubiq.Tests {
             string old = Environment.GetEnvironmentVariable("http_proxy");
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
             try {
-                var player = new Player();
-                player.Do("wait 1");
+                string shown = new Player().Do("wait 1", "show");
                 request = asked;
-                return string.Join("\n", GUILayout.Labels);
+                return shown;
             } finally {
                 Environment.SetEnvironmentVariable("http_proxy", old);
                 listener.Stop();
@@ -141,14 +139,15 @@ namespace Cubiq.Tests {
         [Fact] // job 15
         public void TypedPlayerNameIsShownWithLevelAndSaved() {
             var player = new Player();
-            string shown = player.Do(Menu, "tap player name", "type Ann", "key Return", "wait 1", "show");
-            Assert.Contains("player name: Ann", shown);
-            Assert.Contains("level UI: Ann - Level 1", shown);
-            Assert.Equal("Ann", PlayerPrefs.GetString("Player Name"));
+            // the name stops at 10 letters
+            string shown = player.Do(Menu, "tap player name", "type Bartholomew", "key Return", "wait 1", "show");
+            Assert.Contains("player name: Bartholome\n", shown);
+            Assert.Contains("level UI: Bartholome - Level 1", shown);
+            Assert.Equal("Bartholome", PlayerPrefs.GetString("Player Name"));
 
             string restarted = new Player(player.Data).Do("wait 2", "show");
-            Assert.Contains("player name: Ann", restarted);
-            Assert.Contains("level UI: Ann - Level 1", restarted);
+            Assert.Contains("player name: Bartholome\n", restarted);
+            Assert.Contains("level UI: Bartholome - Level 1", restarted);
         }
 
         [Fact] // job 16
@@ -300,7 +299,7 @@ namespace Cubiq.Tests {
         public void VersionLabelSaysUpdateOnlyWhenServerHasNewerVersion() {
             string newer = VersionLabelWhenServerAnswers("2", out string request);
             Assert.Equal("GET http://updates.example/cubiq/version HTTP/1.1", request);
-            Assert.Contains("Cubiq Beta 1: Cubiq", newer);
+            Assert.Contains("label:  Cubiq Beta 1: Cubiq", newer);
             Assert.Contains("UPDATE AVAILABLE! Please update to version 2", newer);
 
             string same = VersionLabelWhenServerAnswers("1", out request);
@@ -337,7 +336,7 @@ namespace Cubiq.Tests {
                 () => Enumerable.Range(0, 4).Any(i => Deco("spider " + i).localPosition.y > -5.9f),
                 () => Deco("space").localPosition.z > 0.5f && Deco("stars").GetComponent<Renderer>().material.mainTextureOffset.x > 0,
                 () => Enumerable.Range(0, 3).Any(i => Deco("fish school " + i).GetComponent<ParticleSystem>().particleCount > 0),
-                () => Deco("die").GetComponent<Rigidbody>().velocity.x > 0,
+                () => Deco("die").GetComponent<Rigidbody>().velocity.x > 0 && Mathf.Abs(Deco("die").localPosition.y) < 1,
                 () => Deco("curtain 0").localPosition.x < -3f && Deco("heart particles 0").gameObject.activeSelf,
                 () => mainScript.instance.dynamicBG.transform.Find("dynamic bg/wizard(Clone)").gameObject.activeSelf,
             };
@@ -357,8 +356,7 @@ namespace Cubiq.Tests {
         [Fact] // job 25
         public void WideScreenFitsHudAndCamerasAndScreenEffectsRun() {
             var player = new Player();
-            Screen.SetResolution(1920, 1080, false);
-            player.Do("wait 2");
+            player.Do("screen 1920 1080", "wait 2");
             // a 16:9 landscape screen: HUD and playfield move aside, the play camera closes in
             Transform hud = GameObject.Find("hud").transform, field = GameObject.Find("playfield").transform;
             Near(-6.225f, hud.position.x);
@@ -459,8 +457,7 @@ namespace Cubiq.Tests {
         [Fact]
         public void FourByThreeScreenWidensTheMenuCameraAndPortraitKeepsTheLayout() {
             var player = new Player();
-            Screen.SetResolution(1024, 768, false);
-            player.Do("wait 2");
+            player.Do("screen 1024 768", "wait 2");
             Assert.True(Logged("4:3 aspect ratio detected."));
             Near(5.5f, Player.Find<Camera>("menu cam").orthographicSize);
             Near(0f, GameObject.Find("hud").transform.position.x);

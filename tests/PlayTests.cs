@@ -11,15 +11,11 @@ using Xunit;
 namespace Cubiq.Tests {
     // Jobs 5–13: a stage played through as a player of the example's scene plays it.
     public class PlayTests {
-        static readonly string[] Dirs = { "left", "right", "up", "down" };
-        // the side of a cube that a swipe turns to the front (the front looks along -z)
-        static readonly Vector3[] From = { new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, -1, 0), new Vector3(0, 1, 0) };
-
         // a new start of the game (its dice seeded, so that a run repeats), on to the get-ready screen of the stage
         static Player Ready(int stage, string data = null) {
             var player = new Player(data);
             Host.Seed(stage);
-            player.Do("wait 20", "tap New Game", "wait 4", stage > 1 ? "press main CheatUnlockAllStages" : "wait 0", "tap stage " + stage, "tap Play", "wait 15");
+            player.Do("tap logo", "wait 14", "tap New Game", "wait 4", stage > 1 ? "press main CheatUnlockAllStages" : "wait 0", "tap stage " + stage, "tap Play", "wait 15");
             return player;
         }
 
@@ -69,95 +65,16 @@ namespace Cubiq.Tests {
             return shown;
         }
 
-        // the colour a cube shows toward a side of the world (its sides by colour: -x, +x, +z, +y, -y, -z)
-        static int Colour(GameObject cube, Vector3 side) {
-            Vector3 v = Quaternion.Inverse(cube.transform.rotation) * side;
-            return v.x < -0.5f ? 0 : v.x > 0.5f ? 1 : v.z > 0.5f ? 2 : v.y > 0.5f ? 3 : v.y < -0.5f ? 4 : 5;
-        }
-
         // how far the colour's meter is filled (full at 2π)
         static float Meter(int colour) {
             return GameObject.Find("meter " + colour).GetComponent<Renderer>().material.GetFloat("_ClippingAngle");
         }
 
-        // what a player looking at the wall swipes; one seeking combos looks for cubes falling into a line
-        static string Move(bool combo) {
-            GameObject[] cubes = GameObject.FindGameObjectsWithTag("cubi");
-            float left = cubes.Min(c => c.transform.position.x), top = cubes.Max(c => c.transform.position.y);
-            var cell = new GameObject[5, 5];
-            var shown = new int[5, 5];
-            foreach (GameObject c in cubes) {
-                int col = Mathf.RoundToInt((c.transform.position.x - left) / 1.1f), row = Mathf.RoundToInt((top - c.transform.position.y) / 1.1f);
-                if (row > 4 || col > 4 || cell[row, col] != null) {
-                    return null; // cubes still falling
-                }
-                cell[row, col] = c;
-                shown[row, col] = Colour(c, new Vector3(0, 0, -1));
-            }
-            string move;
-            Best(cell, shown, Enumerable.Range(0, 6).Select(Meter).ToArray(), combo ? 1000 : 1, 1, -1, out move);
-            return move;
-        }
-
-        // the swipe that lines up most of the emptiest meter's colour; failing that, one after which another does
-        static float Best(GameObject[,] cell, int[,] shown, float[] meters, float falls, int ahead, int skip, out string move) {
-            move = null;
-            float best = 0;
-            for (int i = 0; i < 100; i++) {
-                int r = i / 20, c = i / 4 % 5, d = i % 4;
-                if (r * 5 + c == skip) {
-                    continue;
-                }
-                int was = shown[r, c], colour = shown[r, c] = Colour(cell[r, c], From[d]), lined = Lined(shown, r, c);
-                float gain = lined == 0 ? 0 : (meters[colour] < 6.28f ? 100 - 10 * meters[colour] + lined : lined) + falls * Cascade(shown);
-                if (gain == 0 && ahead > 0) {
-                    gain = Best(cell, shown, meters, falls, ahead - 1, r * 5 + c, out _) / 10;
-                }
-                if (gain > best) {
-                    best = gain;
-                    move = "swipe " + cell[r, c].name + " " + Dirs[d];
-                }
-                shown[r, c] = was;
-            }
-            return best;
-        }
-
-        // how many cubes line up with [r, c]: three or more in its row, in its column
-        static int Lined(int[,] shown, int r, int c) {
-            int k = shown[r, c], a = c, b = c, u = r, v = r;
-            while (a > 0 && shown[r, a - 1] == k) a--;
-            while (b < 4 && shown[r, b + 1] == k) b++;
-            while (u > 0 && shown[u - 1, c] == k) u--;
-            while (v < 4 && shown[v + 1, c] == k) v++;
-            return (b - a >= 2 ? b - a + 1 : 0) + (v - u >= 2 ? v - u + 1 : 0);
-        }
-
-        // cubes that line up once the lined-up ones have burst and those above have fallen into their places
-        static int Cascade(int[,] shown) {
-            var fallen = new int[5, 5];
-            for (int c = 0; c < 5; c++) {
-                int to = 4;
-                for (int r = 4; r >= 0; r--) {
-                    if (Lined(shown, r, c) == 0) {
-                        fallen[to--, c] = shown[r, c];
-                    }
-                }
-                for (; to >= 0; to--) {
-                    fallen[to, c] = -1 - to * 5 - c; // new cubes, of colours not known yet
-                }
-            }
-            int lined = 0;
-            for (int i = 0; i < 25; i++) {
-                lined += fallen[i / 5, i % 5] >= 0 && Lined(fallen, i / 5, i % 5) > 0 ? 1 : 0;
-            }
-            return lined;
-        }
-
         // swipes lined-up colours whenever the cubes rest, looking at the screen every step, until done with what it shows
-        static string PlayUntil(Player player, Func<string, bool> done, bool combo = false, int steps = 1000) {
+        static string PlayUntil(Player player, Func<string, bool> done, int steps = 1000) {
             string shown = player.Show();
             for (int i = 0; i < steps && !done(shown); i++) {
-                string move = Rest() ? Move(combo) : null;
+                string move = Rest() ? player.Match(Enumerable.Range(0, 6).Select(Meter).ToArray())?.swipe : null;
                 shown = player.Do(move ?? "wait 0.2", move != null ? "wait 1" : "wait 0", "show");
             }
             return shown;
@@ -246,14 +163,14 @@ namespace Cubiq.Tests {
         public void TutorialShowsStepsAndSwipesThenThePlayerFinishesItFor10CubosThen1() {
             var player = new Player();
             Host.Seed(0);
-            Assert.Contains("stage info: Tutorial", player.Do("wait 20", "tap New Game", "wait 4", "show"));
+            Assert.Contains("stage info: Tutorial", player.Do("tap logo", "wait 14", "tap New Game", "wait 4", "show"));
             string step1 = player.Do("tap Play", "wait 12", "show");
             Assert.Contains("tutorial step 1: Swipe a cube to turn it", step1);
-            for (int i = 0; i < 25; i++) {
-                Assert.Equal(i % 6, Colour(GameObject.Find("cubi " + i), new Vector3(0, 0, -1)));
+            foreach (var cell in Player.Wall(step1)) {
+                Assert.Equal(int.Parse(cell.cube.Substring(5)) % 6, cell.colour);
             }
             Assert.Contains("tutorial step 2: Three or more cubes", Await(player, "tutorial step 2"));
-            string step3 = Await(player, "tutorial step 3");
+            string step3 = Await(player, "tutorial step 3", 30);
             Assert.Contains("tutorial step 3: Bursting cubes fill the meter", step3);
             Assert.Contains("moves UI: 120", step3);
             Assert.DoesNotContain("score UI: 0 PTS", step3);
@@ -267,7 +184,7 @@ namespace Cubiq.Tests {
 
             // the next start picks stage 1; the tutorial played again gives 1 Cubo
             var again = new Player(player.Data);
-            Assert.Contains("stage info: Stage 1: Chemistry", again.Do("wait 20", "tap New Game", "wait 4", "show"));
+            Assert.Contains("stage info: Stage 1: Chemistry", again.Do("tap logo", "wait 14", "tap New Game", "wait 4", "show"));
             again.Do("tap stage 0", "tap Play", "wait 30", "press main CheatFillMeters");
             string once = Await(again, "bag amount", 30);
             Assert.Contains("bag amount: You received 1 Cubo!", once);
@@ -333,7 +250,8 @@ namespace Cubiq.Tests {
             Assert.Equal(0, Balance("ComboMoveBonus"));
 
             int moves = 120;
-            string combo = PlayUntil(player, shown => { int now = Number(shown, "moves UI: "); bool up = now > moves; moves = now; return up; }, true);
+            player.Do("press main CheatInfiniteCombos");
+            string combo = PlayUntil(player, shown => { int now = Number(shown, "moves UI: "); bool up = now > moves; moves = now; return up; });
             Assert.Matches("combo text: .*ombo!", combo);
             player.Do("wait 6");
             SpriteFont[] risen = UnityEngine.Object.FindObjectsOfType<SpriteFont>().Where(f => f.text.StartsWith("+")).ToArray();

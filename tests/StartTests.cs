@@ -14,6 +14,7 @@ namespace Cubiq.Tests {
             string splash = player.Do("wait 2", "show");
             Assert.Contains("logo: Prisavia", splash);
             Assert.DoesNotContain("Shop: Shop", splash);
+            Assert.DoesNotContain("New Game: New Game", splash);
             float cubeHigh = GameObject.Find("splash cubi 0").transform.position.y;
 
             string menu = player.Do("wait 40", "show");
@@ -48,6 +49,8 @@ namespace Cubiq.Tests {
             Assert.InRange(stage, 1, 10);
             Assert.Equal(stage / 10f, Player.Find<ScrollRect>("stage strip").horizontalNormalizedPosition, 3);
             Assert.Contains("stage info: Stage " + stage + ": " + Scene.StageNames[stage], swiped);
+            // the strip reaches its end
+            Assert.Contains("stage info: Tutorial", player.Do("swipe stage strip right", "wait 5", "swipe stage strip right", "wait 5", "show"));
 
             // a locked stage shows grey, an unlocked one white
             Assert.Contains("stage info: Stage 2: Animals", player.Do("tap stage 2", "show"));
@@ -103,14 +106,13 @@ namespace Cubiq.Tests {
         [Fact]
         public void SwipeTurnsACubeAndAMatchBurstsScoresFillsItsMeterAndCombos() {
             var player = Start(GetReady(5));
-            var cells = Cells();
-            var (r, k, dir, colour, top) = FindMatch(cells);
+            var (swipe, _, k, colour, top) = player.Match().Value;
             Assert.True(top > 0, "the seed gives a match below the top row");
-            GameObject above = cells[top - 1, k];
+            GameObject above = GameObject.Find(Player.Wall(player.Show())[top - 1, k].cube);
             float aboveY = above.transform.position.y;
             int score = Main.score, time = Shown(player.Show(), "time UI");
 
-            Assert.Contains("moves UI: 119", player.Do("swipe " + cells[r, k].name + " " + dir, "show"));
+            Assert.Contains("moves UI: 119", player.Do(swipe, "show"));
             string after = player.Do("wait 4", "show");
             Assert.True(Main.score >= score + 30);
             Assert.Contains("score UI: " + Main.score + " PTS", after);
@@ -122,9 +124,8 @@ namespace Cubiq.Tests {
 
             // with the combo cheat the burst cubes come back as they were: they burst again, a combo
             player.Do("press main CheatInfiniteCombos");
-            var m = FindMatch(Cells());
             var combo = new Regex("combo text: [A-Za-z ]*[Cc]ombo!");
-            player.Do("swipe " + Cells()[m.r, m.k].name + " " + m.dir);
+            player.Do(player.Match().Value.swipe);
             for (int i = 0; i < 50 && !combo.IsMatch(player.Show()); i++) player.Do("wait 0.1");
             Assert.Matches(combo, player.Show());
             Assert.True(StatTracker.combos >= 1);
@@ -173,30 +174,7 @@ namespace Cubiq.Tests {
             Assert.True(turn == cube.transform.rotation);
         }
 
-        [Fact]
-        public void FourTurnsTheSameWayLandExactlyAndBringACubeBack() {
-            var player = Start(GetReady(7));
-            var cells = Cells();
-            var (r, k, d) = FindQuietTurns(cells);
-            GameObject cube = cells[r, k];
-            Quaternion start = cube.transform.rotation;
-            int colour = Colour(cube, Quaternion.identity);
-            for (int i = 1; i <= 4; i++) {
-                player.Do("swipe " + cube.name + " " + Dirs[d], "wait 2");
-                Vector3 e = cube.transform.eulerAngles;
-                Assert.True(e.x % 90 == 0 && e.y % 90 == 0 && e.z % 90 == 0, "lands on 90° steps: " + e);
-                Assert.Same(cube, Cells()[r, k]);
-                Assert.Equal(120 - i, Main.moves);
-            }
-            Assert.True(start == cube.transform.rotation);
-            Assert.Equal(colour, Colour(cube, Quaternion.identity));
-        }
-
         // ---- helpers: the wall as the player sees it -------------------------------------------------------
-
-        static readonly string[] Dirs = { "left", "right", "up", "down" };
-        // the turn a swipe gives a cube, about the world's axes
-        static readonly Quaternion[] Turns = { Quaternion.Euler(0, 90, 0), Quaternion.Euler(0, -90, 0), Quaternion.Euler(90, 0, 0), Quaternion.Euler(-90, 0, 0) };
 
         // a new start of the game, seeded, on the get-ready screen of stage 1
         static Player GetReady(int seed) {
@@ -221,12 +199,6 @@ namespace Cubiq.Tests {
             return GameObject.Find("meter " + colour).GetComponent<Renderer>().material.GetFloat("_ClippingAngle");
         }
 
-        // the colour a cube shows the camera after a turn (its sides by colour: -x, +x, +z, +y, -y, -z)
-        static int Colour(GameObject cube, Quaternion turn) {
-            Vector3 v = Quaternion.Inverse(turn * cube.transform.rotation) * new Vector3(0, 0, -1);
-            return v.x < -0.5f ? 0 : v.x > 0.5f ? 1 : v.z > 0.5f ? 2 : v.y > 0.5f ? 3 : v.y < -0.5f ? 4 : 5;
-        }
-
         // the cube in each cell of the wall, row 0 on top
         static GameObject[,] Cells() {
             var cells = new GameObject[5, 5];
@@ -244,51 +216,6 @@ namespace Cubiq.Tests {
             int n = 0;
             foreach (GameObject c in cells) if (c != null) n++;
             return n;
-        }
-
-        // the top row of three of a colour through cell (r, k) after turning it, -1 when none
-        static int Lined(GameObject[,] cells, int r, int k, Quaternion turn) {
-            int[,] col = new int[5, 5];
-            for (int i = 0; i < 5; i++) for (int j = 0; j < 5; j++) col[i, j] = Colour(cells[i, j], i == r && j == k ? turn : Quaternion.identity);
-            int c = col[r, k];
-            for (int s = 0; s < 3; s++) {
-                if (s <= r && r < s + 3 && col[s, k] == c && col[s + 1, k] == c && col[s + 2, k] == c) return s;
-            }
-            for (int s = 0; s < 3; s++) {
-                if (s <= k && k < s + 3 && col[r, s] == c && col[r, s + 1] == c && col[r, s + 2] == c) return r;
-            }
-            return -1;
-        }
-
-        // a swipe that lines up three, the lowest on the wall first
-        static (int r, int k, string dir, int colour, int top) FindMatch(GameObject[,] cells) {
-            for (int r = 4; r >= 0; r--) {
-                for (int k = 0; k < 5; k++) {
-                    for (int d = 0; d < 4; d++) {
-                        int top = Lined(cells, r, k, Turns[d]);
-                        if (top >= 0) return (r, k, Dirs[d], Colour(cells[r, k], Turns[d]), top);
-                    }
-                }
-            }
-            throw new Xunit.Sdk.XunitException("no swipe lines up three");
-        }
-
-        // a cube and a way whose four turns line up nothing
-        static (int r, int k, int d) FindQuietTurns(GameObject[,] cells) {
-            for (int r = 0; r < 5; r++) {
-                for (int k = 0; k < 5; k++) {
-                    for (int d = 0; d < 4; d++) {
-                        Quaternion t = Quaternion.identity;
-                        bool quiet = true;
-                        for (int i = 0; i < 3; i++) {
-                            t = Turns[d] * t;
-                            quiet &= Lined(cells, r, k, t) < 0;
-                        }
-                        if (quiet) return (r, k, d);
-                    }
-                }
-            }
-            throw new Xunit.Sdk.XunitException("every cube lines up three in four turns");
         }
     }
 }

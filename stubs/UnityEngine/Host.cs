@@ -92,13 +92,7 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key) => Input.nextKeys.Add(key);
 
-        public static void TypeText(string text)
-        {
-            Input.nextText += text;
-            foreach (char ch in text.ToLowerInvariant())
-                if (ch >= 'a' && ch <= 'z' || ch >= '0' && ch <= '9' || ch == ' ')
-                    Input.nextKeys.Add(ch >= 'a' ? KeyCode.A + (ch - 'a') : ch == ' ' ? KeyCode.Space : KeyCode.Alpha0 + (ch - '0'));
-        }
+        public static void TypeText(string text) => Input.nextText += text;
 
         public static void SendMouseDown(GameObject go) => Engine.SendMouse(go, "OnMouseDown");
         public static void SendMouseUp(GameObject go) => Engine.SendMouse(go, "OnMouseUp");

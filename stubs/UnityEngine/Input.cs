@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27,
         Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
         Mouse0 = 323, Mouse1, Mouse2
     }
@@ -25,7 +23,7 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKey(KeyCode key) => keys.Contains(key) || key == KeyCode.Mouse0 && held;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) || key == KeyCode.Mouse0 && down;
-        public static bool anyKeyDown => keys.Count > 0 || down;
+        public static bool anyKeyDown => keys.Count > 0 || down || text.Length > 0;
         public static string inputString => text;
 
         internal static void BeginFrame()

@@ -94,13 +94,8 @@ namespace UnityEngine.UI
             float rx = c.width - v.width, ry = c.height - v.height;
             if (rx <= 0) rx = Screen.width;
             if (ry <= 0) ry = Screen.height;
-            if (horizontal) horizontalNormalizedPosition = Clamp(horizontalNormalizedPosition - px.x / rx, ref velocity.x);
-            if (vertical) verticalNormalizedPosition = Clamp(verticalNormalizedPosition - px.y / ry, ref velocity.y);
-        }
-        static float Clamp(float p, ref float v)
-        {
-            if (p < 0 || p > 1) v = 0;
-            return Mathf.Clamp01(p);
+            if (horizontal) horizontalNormalizedPosition = Mathf.Clamp01(horizontalNormalizedPosition - px.x / rx);
+            if (vertical) verticalNormalizedPosition = Mathf.Clamp01(verticalNormalizedPosition - px.y / ry);
         }
 
         internal override bool Ticks => true;
