@@ -312,16 +312,17 @@ namespace Cubiq.Tests {
         [Fact] // job 23
         public void StatusBoxesShowTheirMessageAndTitleUntilOk() {
             var player = new Player();
-            string success = player.Do(Menu, "press status boxes EnableBox true", "show");
-            Assert.Contains("success title: Success!", success);
-            Assert.Contains("success message: Your purchase was successful. Thank you!", success);
-            Assert.DoesNotContain("failure title:", success);
-
-            string failure = player.Do("press Success OK closeThis", "press status boxes EnableBox false", "show");
+            string failure = player.Do(Menu, "tap Shop", "press Shop Card 10 buttonclicked 10", "show");
             Assert.DoesNotContain("success title:", failure);
             Assert.Contains("failure title: Oops!", failure);
             Assert.Contains("failure message: Something went wrong. Please try again later.", failure);
-            Assert.DoesNotContain("failure title:", player.Do("press Failure OK closeThis", "show"));
+
+            Soomla.Store.Billing.PayNextPurchase();
+            string success = player.Do("press Failure OK closeThis", "press Shop Card 10 buttonclicked 10", "show");
+            Assert.Contains("success title: Success!", success);
+            Assert.Contains("success message: Your purchase was successful. Thank you!", success);
+            Assert.DoesNotContain("failure title:", success);
+            Assert.DoesNotContain("success title:", player.Do("press Success OK closeThis", "show"));
         }
 
         [Fact] // job 24

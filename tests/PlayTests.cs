@@ -261,6 +261,7 @@ namespace Cubiq.Tests {
 
             string bag = PlayUntil(player, shown => shown.Contains("bag amount"));
             Assert.Contains("bag amount: You received 10 Cubos!", bag);
+            Assert.Contains("cubo amount: 10", bag);
             Assert.Equal(10, Balance("CurrencyCubo"));
             player.Do("tap reward bag", "wait 10");
             Assert.Equal("True", PlayerPrefs.GetString("tutPlayed"));
@@ -342,6 +343,19 @@ namespace Cubiq.Tests {
                 Assert.Contains(risen, f => Mathf.Abs(f.transform.position.x - at.x) < 0.1f && f.transform.position.y >= at.y);
             }
 
+            // the next substage with the XP and Cubo boosters: each combo pays its XP bonus once (none left from the combos above), as many XP as Cubos
+            player.Do("press main CheatFillMeters", "wait 40");
+            StoreInventory.GiveItem("ComboXPBonus", 1);
+            StoreInventory.GiveItem("ComboCuboBonus", 1);
+            player.Do("press XP Booster ActivateBooster 0", "press Cubos Booster ActivateBooster 3", "press Play startPlay true", "wait 15");
+            float xp = ObscuredPrefs.GetFloat("XP");
+            int burst = Stat(player, "Destroyed Cubes"), cubos = Balance("CurrencyCubo");
+            PlayUntil(player, shown => Balance("CurrencyCubo") > cubos + 20, true);
+            Settle(player);
+            player.Do("wait 6");
+            Assert.Equal(Balance("CurrencyCubo") - cubos, ObscuredPrefs.GetFloat("XP") - xp - (Stat(player, "Destroyed Cubes") - burst));
+            StoreInventory.GiveItem("ComboTimeBonus", 1);
+
             // the time booster set to auto-enable is used again by the next start without choosing it
             Play(1, player.Data);
             Assert.Equal(0, Balance("ComboTimeBonus"));
@@ -405,6 +419,7 @@ namespace Cubiq.Tests {
             foreach (var loot in expected) {
                 Assert.Equal(loot.Value, Balance(loot.Key));
             }
+            Assert.Contains("cubo amount: " + Balance("CurrencyCubo"), opened);
             Assert.Equal(minutes > 0, opened.Contains("doubler time: "));
             // a touch ends the stage: back in the menu, a level up from the score
             string end = player.Do("wait 5", "tap chest 2", "wait 15", "show");

@@ -816,6 +816,7 @@ public class mainScript : MonoBehaviour {
 
         Soomla.Store.StoreEvents.OnSoomlaStoreInitialized += OnSoomlaStoreInitialized;
         Soomla.Store.StoreEvents.OnMarketPurchase += OnMarketPurchase;
+        Soomla.Store.StoreEvents.OnMarketPurchaseCancelled += OnMarketPurchaseCancelled;
 		Soomla.Store.StoreEvents.OnGoodBalanceChanged += OnGoodBalanceChanged;
     }
 	
@@ -825,6 +826,7 @@ public class mainScript : MonoBehaviour {
 
 		Soomla.Store.StoreEvents.OnSoomlaStoreInitialized -= OnSoomlaStoreInitialized;
         Soomla.Store.StoreEvents.OnMarketPurchase -= OnMarketPurchase;
+        Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= OnMarketPurchaseCancelled;
 		Soomla.Store.StoreEvents.OnGoodBalanceChanged -= OnGoodBalanceChanged;
 	}
 
@@ -854,6 +856,11 @@ public class mainScript : MonoBehaviour {
         Shop.UpdateCuboAmount();
         cuboAmount.SetText(CubosAmount.ToString());
         InitTripler();
+        openStatusBox.EnableBox(true);
+    }
+
+    public void OnMarketPurchaseCancelled(PurchasableVirtualItem item) {
+        openStatusBox.EnableBox(false);
     }
 
 	public void OnGoodBalanceChanged(Soomla.Store.VirtualGood good, int total, int delta) {
@@ -1386,16 +1393,16 @@ public class mainScript : MonoBehaviour {
         _combo++;
         if (combo > 1) {
             int comboTotal = destroyList.Count * (combo - 1);
-            if ((int)cBoosterTimeMultiplier > 0) {
+            if (cBoosterTimeActive) {
                 RisingText.TimeQueue.Add((int)cBoosterTimeMultiplier * comboTotal);
             }
-            if ((int)cBoosterMovesMultiplier > 0) {
+            if (cBoosterMovesActive) {
                 RisingText.MovesQueue.Add((int)cBoosterTimeMultiplier * comboTotal);
             }
-            if ((int)cBoosterCubosMultiplier > 0) {
+            if (cBoosterCubosActive) {
                 RisingText.CubosQueue.Add((int)cBoosterCubosMultiplier * comboTotal);
             }
-            if ((int)cBoosterXPMultiplier > 0) {
+            if (cBoosterXPActive) {
                 RisingText.XPQueue.Add((int)cBoosterXPMultiplier * comboTotal);
             }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the Soomla store plugin (namespaces Soomla, Soomla.Store): the virtual economy the game defines in
 // StoreGoods, balances per item id saved through PlayerPrefs, the store events the game listens to, and a
-// billing stand-in for market purchases that answers unpaid unless a test calls Billing.PayNextPurchase().
+// billing stand-in for market purchases that answers unpaid (OnMarketPurchaseCancelled) unless a test calls Billing.PayNextPurchase().
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -104,12 +104,14 @@ namespace Soomla.Store
         public static event Action<VirtualGood, int, int> OnGoodBalanceChanged;
         public static event Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged;
         public static event Action<PurchasableVirtualItem, string, string, string> OnMarketPurchase;
+        public static event Action<PurchasableVirtualItem> OnMarketPurchaseCancelled;
         public static event Action<List<MarketItem>> OnMarketItemsRefreshFinished;
 
         internal static void Initialized() { foreach (Action a in Live.Of(OnSoomlaStoreInitialized)) a(); }
         internal static void GoodBalance(VirtualGood g, int total, int delta) { foreach (Action<VirtualGood, int, int> a in Live.Of(OnGoodBalanceChanged)) a(g, total, delta); }
         internal static void CurrencyBalance(VirtualCurrency c, int total, int delta) { foreach (Action<VirtualCurrency, int, int> a in Live.Of(OnCurrencyBalanceChanged)) a(c, total, delta); }
         internal static void MarketPurchase(PurchasableVirtualItem i, string token, string payload, string order) { foreach (Action<PurchasableVirtualItem, string, string, string> a in Live.Of(OnMarketPurchase)) a(i, token, payload, order); }
+        internal static void MarketPurchaseCancelled(PurchasableVirtualItem i) { foreach (Action<PurchasableVirtualItem> a in Live.Of(OnMarketPurchaseCancelled)) a(i); }
         internal static void Refreshed(List<MarketItem> items) { foreach (Action<List<MarketItem>> a in Live.Of(OnMarketItemsRefreshFinished)) a(items); }
     }
 
@@ -236,7 +238,7 @@ namespace Soomla.Store
                 return;
             }
             MarketItem market = ((PurchaseWithMarket)item.PurchaseType).MarketItem;
-            if (!Billing.Purchase(market)) return;
+            if (!Billing.Purchase(market)) { StoreEvents.MarketPurchaseCancelled(item); return; }
             GiveItem(itemId, 1);
             string order = "order." + Guid.NewGuid().ToString("N");
             StoreEvents.MarketPurchase(item, "token." + market.ProductId, "", order);

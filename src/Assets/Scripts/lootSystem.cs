@@ -43,6 +43,7 @@ public class lootSystem : MonoBehaviour
 				StoreInventory.GiveItem("CurrencyCubo", 1);
 				bagAmountText.text = "You received 1 Cubo!";
 			}
+			Shop.UpdateCuboAmount();
 			
 			return;
 			

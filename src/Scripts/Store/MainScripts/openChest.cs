@@ -50,6 +50,7 @@ void checkLoot() {
 		string _plural = cuboReward == 1 ? "" : "s";
 		amount_mesh.text = "You got " + cuboReward + " Cubo" + _plural + "!";
 		StoreInventory.GiveItem("CurrencyCubo", cuboReward);
+		Shop.UpdateCuboAmount();
 	}
 	for(int i = 0; i < boosterReward.Length; i++) {
         if(boosterReward[i] > 0) {
