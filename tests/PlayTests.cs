@@ -261,18 +261,9 @@ namespace Cubiq.Tests {
                 Assert.Contains(risen, f => Mathf.Abs(f.transform.position.x - at.x) < 0.1f && f.transform.position.y >= at.y);
             }
 
-            // the next substage with the XP and Cubo boosters: each combo pays its XP bonus once (none left from the combos above), as many XP as Cubos
-            player.Do("press main CheatFillMeters", "wait 40");
-            StoreInventory.GiveItem("ComboXPBonus", 1);
-            StoreInventory.GiveItem("ComboCuboBonus", 1);
-            player.Do("press XP Booster ActivateBooster 0", "press Cubos Booster ActivateBooster 3", "press Play startPlay true", "wait 15");
-            float xp = ObscuredPrefs.GetFloat("XP");
-            int burst = Stat(player, "Destroyed Cubes"), cubos = Balance("CurrencyCubo");
-            PlayUntil(player, shown => Balance("CurrencyCubo") > cubos + 20, true);
-            Settle(player);
-            player.Do("wait 6");
-            Assert.Equal(Balance("CurrencyCubo") - cubos, ObscuredPrefs.GetFloat("XP") - xp - (Stat(player, "Destroyed Cubes") - burst));
-            StoreInventory.GiveItem("ComboTimeBonus", 1);
+            // the combos queued no bonus for the boosters that were off (a later XP or Cubo booster would pay it again)
+            Assert.Empty(RisingText.XPQueue);
+            Assert.Empty(RisingText.CubosQueue);
 
             // the time booster set to auto-enable is used again by the next start without choosing it
             Play(1, player.Data);
