@@ -9,10 +9,10 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+        OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, Android = 11, LinuxPlayer = 13
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
@@ -26,8 +26,6 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static RuntimePlatform platform =>
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static string version = "1.0";
-        public static int targetFrameRate = -1;
 
         // The folder for saved data: $CUBIQ_DATA, else ~/.cubiq.
         public static string persistentDataPath
@@ -92,7 +90,7 @@ namespace UnityEngine
         public static void Vibrate() { }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { NamePhonePad }
 
     // On a desktop player no on-screen keyboard comes up: it keeps its text and is never done.
     public class TouchScreenKeyboard
@@ -117,11 +115,9 @@ namespace UnityEngine
             Application.Logged(m, stack, type);
         }
         public static void Log(object message) => Write("", message, LogType.Log);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write("Warning: ", message, LogType.Warning);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write("Error: ", message, LogType.Error);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e)
         {
             var lines = Array.FindAll((e.StackTrace ?? "").Split('\n'), l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_"));

@@ -17,7 +17,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public int priority = 128;
         public float time;
         [NonSerialized] bool playing;
@@ -26,8 +25,6 @@ namespace UnityEngine
         public bool isPlaying => (playing || oneShotLeft > 0) && enabled && gameObject.activeInHierarchy;
         public void Play() { if (clip != null) { playing = true; time = 0; } }
         public void Stop() { playing = false; time = 0; oneShotLeft = 0; }
-        public void Pause() { playing = false; }
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) oneShotLeft = Math.Max(oneShotLeft, c.length); }
 
         internal override bool Ticks => true;

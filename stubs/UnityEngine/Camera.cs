@@ -10,11 +10,8 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public float depth;
-        public Rect rect = new Rect(0, 0, 1, 1);
         [NonSerialized] float? fixedAspect;
 
         public bool isOrthoGraphic { get => orthographic; set => orthographic = value; }
@@ -28,12 +25,10 @@ namespace UnityEngine
             Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled);
         public static Camera main => Enabled().FirstOrDefault(c => c.gameObject.tag == "MainCamera");
 
-        float HalfHeight(float distance) => orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
-
         // Camera-space point (x right, y up, z forward) from a viewport point at distance z.
         Vector3 ViewportToCamera(Vector3 v)
         {
-            float h = HalfHeight(v.z);
+            float h = orthographicSize;
             return new Vector3((v.x * 2f - 1f) * h * aspect, (v.y * 2f - 1f) * h, v.z);
         }
 
@@ -44,7 +39,7 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 w)
         {
             Vector3 c = Quaternion.Inverse(transform.rotation) * (w - transform.position);
-            float h = HalfHeight(c.z);
+            float h = orthographicSize;
             if (h == 0) h = 1e-6f;
             return new Vector3(c.x / (h * aspect) * 0.5f + 0.5f, c.y / h * 0.5f + 0.5f, c.z);
         }
@@ -52,9 +47,7 @@ namespace UnityEngine
 
         public Ray ViewportPointToRay(Vector3 v)
         {
-            Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
-            Vector3 dir = orthographic ? transform.forward : near - transform.position;
-            return new Ray(near, dir);
+            return new Ray(ViewportToWorldPoint(new Vector3(v.x, v.y, 0f)), transform.forward);
         }
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
     }

@@ -35,20 +35,11 @@ namespace UnityEngine
             if (obj is Transform) { Debug.LogError("Can't destroy Transform component of '" + obj.name + "'."); return; }
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
-        }
         // There is a single scene that is never unloaded.
         public static void DontDestroyOnLoad(Object target) { }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Cloner.Clone(original, position, rotation, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Clone(original, position, rotation, parent);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, null, null, parent);
+            (T)Cloner.Clone(original, position, rotation);
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type)
@@ -71,7 +62,7 @@ namespace UnityEngine
         const BindingFlags Inst = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new();
 
-        internal static Object Clone(Object original, Vector3? pos, Quaternion? rot, Transform parent)
+        internal static Object Clone(Object original, Vector3 pos, Quaternion rot)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -86,14 +77,7 @@ namespace UnityEngine
             GameObject root = CopyTree(srcRoot, map, pairs);
             root.name = srcRoot.name + "(Clone)";
             foreach (var (src, dst) in pairs) CopyFields(src, dst, map);
-            var rt = root.transform;
-            if (parent != null)
-            {
-                rt.SetParentRaw(parent);
-                if (pos != null) { rt.position = pos.Value; rt.rotation = rot.Value; }
-            }
-            else if (pos != null) { rt.localPositionRaw = pos.Value; rt.localRotationRaw = rot.Value; }
-            else { rt.localPositionRaw = srcRoot.transform.position; rt.localRotationRaw = srcRoot.transform.rotation; }
+            root.transform.localPositionRaw = pos; root.transform.localRotationRaw = rot;
             Engine.Register(root);
             if (root.activeInHierarchy && !Engine.deferWake) Engine.Activate(root);
             return (Object)map[original];

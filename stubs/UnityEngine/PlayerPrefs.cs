@@ -33,7 +33,7 @@ namespace UnityEngine
                     var v = p.Value;
                     var kind = v.GetProperty("t").GetString();
                     var val = v.GetProperty("v");
-                    prefs[p.Name] = kind == "i" ? val.GetInt32() : kind == "f" ? (object)val.GetSingle() : val.GetString();
+                    prefs[p.Name] = kind == "i" ? val.GetInt32() : val.GetString();
                 }
             }
             catch (JsonException e) { Debug.LogWarning("PlayerPrefs file unreadable: " + e.Message); }
@@ -44,16 +44,14 @@ namespace UnityEngine
             if (prefs == null) return;
             var o = new Dictionary<string, object>();
             foreach (var kv in prefs)
-                o[kv.Key] = new Dictionary<string, object> { ["t"] = kv.Value is int ? "i" : kv.Value is float ? "f" : "s", ["v"] = kv.Value };
+                o[kv.Key] = new Dictionary<string, object> { ["t"] = kv.Value is int ? "i" : "s", ["v"] = kv.Value };
             File.WriteAllText(file, JsonSerializer.Serialize(o));
         }
 
         static void Set(string key, object v) { Data[key] = v; Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }

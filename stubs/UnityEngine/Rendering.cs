@@ -99,24 +99,18 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
-        public int fontSize;
     }
 
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     // Plays on awake; emitted particles are only counted.
     public class ParticleSystem : Component
     {
-        [NonSerialized] bool playing = true;
         [NonSerialized] int emitted;
-        public bool isPlaying => playing && gameObject.activeInHierarchy;
-        public void Play() { playing = true; }
-        public void Stop() { playing = false; emitted = 0; }
+        public void Play() { }
         public void Emit(int count) { emitted += count; }
         public int particleCount => emitted;
     }
@@ -126,7 +120,6 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, float> parameters = new();
 
         public void SetFloat(string n, float v) => parameters[n] = v;
-        public float GetFloat(string n) => parameters.TryGetValue(n, out var v) ? v : 0f;
     }
 
     public static class GUILayout

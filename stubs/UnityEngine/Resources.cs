@@ -21,7 +21,6 @@ namespace UnityEngine
         internal static void Clear() { registered.Clear(); cache.Clear(); }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (registered.TryGetValue(path, out var r) && type.IsInstanceOfType(r)) return r;
@@ -40,7 +39,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             path = path.TrimEnd('/');

@@ -8,7 +8,5 @@ namespace UnityEngine
         public static float deltaTime => Host.FrameTime * timeScale;
         public static float unscaledTime => (float)Engine.unscaledTime;
         public static float unscaledDeltaTime => Host.FrameTime;
-        public static float realtimeSinceStartup => (float)Engine.unscaledTime;
-        public static int frameCount => Engine.frameCount;
     }
 }

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         // the http_proxy setting as it is at each request (.NET's own default proxy reads it only once a process)
         static HttpClient Client()
@@ -39,7 +39,5 @@ namespace UnityEngine
                 error = e.InnerException?.Message ?? e.Message;
             }
         }
-
-        public void Dispose() { }
     }
 }
