@@ -70,10 +70,8 @@ namespace Soomla.Store
 
     public class SingleUsePackVG : VirtualGood
     {
-        public string GoodItemId;
         public int GoodAmount;
-        public SingleUsePackVG(string goodItemId, int amount, string name, string description, string itemId, PurchaseType purchaseType)
-            : base(name, description, itemId, purchaseType) { GoodItemId = goodItemId; GoodAmount = amount; }
+        SingleUsePackVG() : base(null, null, null, null) { }
     }
 
     public class NonConsumableItem : PurchasableVirtualItem
@@ -81,12 +79,7 @@ namespace Soomla.Store
         public NonConsumableItem(string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType) { }
     }
 
-    public class VirtualCategory
-    {
-        public string Name;
-        public List<string> GoodItemIds;
-        public VirtualCategory(string name, List<string> goodItemIds) { Name = name; GoodItemIds = goodItemIds; }
-    }
+    public class VirtualCategory { }
 
     public interface IStoreAssets
     {
@@ -102,13 +95,11 @@ namespace Soomla.Store
     {
         public static event Action OnSoomlaStoreInitialized;
         public static event Action<VirtualGood, int, int> OnGoodBalanceChanged;
-        public static event Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged;
         public static event Action<PurchasableVirtualItem, string, string, string> OnMarketPurchase;
         public static event Action<List<MarketItem>> OnMarketItemsRefreshFinished;
 
         internal static void Initialized() { foreach (Action a in Live.Of(OnSoomlaStoreInitialized)) a(); }
         internal static void GoodBalance(VirtualGood g, int total, int delta) { foreach (Action<VirtualGood, int, int> a in Live.Of(OnGoodBalanceChanged)) a(g, total, delta); }
-        internal static void CurrencyBalance(VirtualCurrency c, int total, int delta) { foreach (Action<VirtualCurrency, int, int> a in Live.Of(OnCurrencyBalanceChanged)) a(c, total, delta); }
         internal static void MarketPurchase(PurchasableVirtualItem i, string token, string payload, string order) { foreach (Action<PurchasableVirtualItem, string, string, string> a in Live.Of(OnMarketPurchase)) a(i, token, payload, order); }
         internal static void Refreshed(List<MarketItem> items) { foreach (Action<List<MarketItem>> a in Live.Of(OnMarketItemsRefreshFinished)) a(items); }
     }
@@ -201,8 +192,6 @@ namespace Soomla.Store
             if (item == null) return;
             var pack = item as VirtualCurrencyPack;
             if (pack != null) { GiveItem(pack.CurrencyItemId, pack.CurrencyAmount * amount); return; }
-            var goodPack = item as SingleUsePackVG;
-            if (goodPack != null) { GiveItem(goodPack.GoodItemId, goodPack.GoodAmount * amount); return; }
             Change(item, amount);
         }
 
@@ -250,7 +239,6 @@ namespace Soomla.Store
             PlayerPrefs.SetInt(Key(item.ItemId), total);
             if (total == old) return;
             if (item is VirtualGood) StoreEvents.GoodBalance((VirtualGood)item, total, total - old);
-            else if (item is VirtualCurrency) StoreEvents.CurrencyBalance((VirtualCurrency)item, total, total - old);
         }
     }
 }

@@ -20,9 +20,7 @@ namespace Opencoding.CommandHandlerSystem
     [AttributeUsage(AttributeTargets.Parameter)]
     public class AutocompleteAttribute : Attribute
     {
-        public Type Type { get; private set; }
-        public string MethodName { get; private set; }
-        public AutocompleteAttribute(Type type, string methodName) { Type = type; MethodName = methodName; }
+        public AutocompleteAttribute(Type type, string methodName) { }
     }
 }
 
@@ -131,10 +129,7 @@ namespace Opencoding.Console
         // No mail on this machine: the log goes to a file in the save folder.
         public void EmailLog()
         {
-            string dir = Environment.GetEnvironmentVariable("CUBIQ_DATA");
-            if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".cubiq");
-            Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, "console_log.txt");
+            string path = Path.Combine(Application.persistentDataPath, "console_log.txt");
             File.WriteAllLines(path, lines);
             Debug.Log("Console log written to " + path + " (no mail on this machine)");
         }

@@ -23,14 +23,9 @@ namespace UnityEngine.Advertisements
             Debug.Log("Unity Ads initialized (game " + appId + (testMode ? ", test mode)" : ")"));
         }
 
-        public static bool IsReady(string zoneId = null)
-        {
-            return isInitialized;
-        }
-
         public static void Show(string zoneId = null, ShowOptions options = null)
         {
-            if (!IsReady(zoneId))
+            if (!isInitialized)
             {
                 Debug.LogWarning("Unity Ads: not ready to show " + (zoneId ?? "default zone"));
                 if (options != null && options.resultCallback != null) options.resultCallback(ShowResult.Failed);

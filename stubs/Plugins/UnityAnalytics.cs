@@ -1,5 +1,5 @@
-// Stand-in for Unity Analytics (UnityEngine.Cloud.Analytics.UnityAnalytics): every event is kept in Events and
-// written to the log; nothing is sent anywhere.
+// Stand-in for Unity Analytics (UnityEngine.Cloud.Analytics.UnityAnalytics): every event is written to the log;
+// nothing is sent anywhere.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -8,8 +8,6 @@ namespace UnityEngine.Cloud.Analytics
 {
     public static class UnityAnalytics
     {
-        public static readonly List<string> Events = new List<string>();
-
         public static void StartSDK(string projectId)
         {
             Record("StartSDK " + projectId);
@@ -33,7 +31,6 @@ namespace UnityEngine.Cloud.Analytics
 
         static void Record(string e)
         {
-            Events.Add(e);
             Debug.Log("Analytics: " + e);
         }
     }

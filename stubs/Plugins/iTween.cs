@@ -9,7 +9,7 @@ using UnityEngine;
 public class iTween : MonoBehaviour
 {
     public enum EaseType { linear, spring, easeOutBounce, easeInOutCubic, easeOutExpo }
-    public enum LoopType { none, loop, pingPong }
+    public enum LoopType { none, pingPong }
 
     enum Kind { Move, Rotate, Scale, Punch, Value }
     enum Op { To, From, By, Add }
@@ -179,7 +179,6 @@ public class iTween : MonoBehaviour
         float p = time <= 0f ? 1f : (clock - delay) / time;
         bool finished = false;
         if (loop == LoopType.none) { if (p >= 1f) { p = 1f; finished = true; } }
-        else if (loop == LoopType.loop) p -= (float)Math.Floor(p);
         else { float c = p % 2f; p = c > 1f ? 2f - c : c; }
         Apply(p, finished);
         if (finished && !done)
@@ -219,7 +218,7 @@ public class iTween : MonoBehaviour
                 break;
         }
         prevE = e;
-        Send("onupdate", kind == Kind.Value ? vFrom + (vTo - vFrom) * e : Param("onupdateparams"));
+        Send("onupdate", kind == Kind.Value ? vFrom + (vTo - vFrom) * e : null);
     }
 
     // MoveBy: from the start when alone on the object, step by step when other tweens move it too.
