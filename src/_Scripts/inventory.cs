@@ -41,7 +41,6 @@ public class inventory : MonoBehaviour {
         int bombs = StoreInventory.GetItemBalance("Bomb");
         bombAmountText.text = bombs.ToString();
         bombImage.sprite = bombSprites[bombs > 0 ? 1 : 0];
-        bombImage.color = bombArmed ? Color.yellow : Color.white;
     }
 
     public void UpdateNukeAmount() {

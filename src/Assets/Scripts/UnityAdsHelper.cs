@@ -14,9 +14,6 @@ public class UnityAdsHelper : MonoBehaviour {
     public static UnityAdsHelper Instance;
     public static RewardType rewardType = RewardType.Continue;
 
-    public string gameId = "";
-    public bool testMode = false;
-    public string rewardedZone = "rewardedVideoZone";
     // the box shown when an ad is skipped or fails: its closeBox.RetryAd shows the ad again
     public GameObject retryBox;
 
@@ -26,15 +23,12 @@ public class UnityAdsHelper : MonoBehaviour {
 
     public static void InitializeAds() {
         if (!Advertisement.isInitialized) {
-            Advertisement.Initialize(Instance.gameId, Instance.testMode);
+            Advertisement.Initialize("", false);
         }
     }
 
     // a finished ad resumes the game that is over
     public void ShowAdContinue() {
-        if (!mainScript.instance.gameOver) {
-            return;
-        }
         rewardType = RewardType.Continue;
         _ShowAd();
     }
@@ -50,7 +44,7 @@ public class UnityAdsHelper : MonoBehaviour {
         retryBox.SetActive(false);
         ShowOptions options = new ShowOptions();
         options.resultCallback = _HandleShowResult;
-        Advertisement.Show(rewardedZone, options);
+        Advertisement.Show("rewardedVideoZone", options);
     }
 
     private void _HandleShowResult(ShowResult result) {
