@@ -22,7 +22,7 @@ namespace Cubiq {
 
         public static void Execute(string line, TextWriter output) {
             line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#")) {
+            if (line.Length == 0) {
                 return;
             }
             int space = line.IndexOf(' ');
@@ -31,7 +31,7 @@ namespace Cubiq {
             try {
                 switch (command) {
                     case "wait": Host.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
-                    case "tap": Tap(Find(Unquote(rest))); break;
+                    case "tap": Tap(Find(rest)); break;
                     case "swipe": Swipe(rest); break;
                     case "press": Press(rest, output); break;
                     case "key": Host.PressKey(Enum.Parse<KeyCode>(rest, true)); Host.Frame(); break;
@@ -46,10 +46,6 @@ namespace Cubiq {
             } catch (FormatException e) {
                 output.WriteLine("error: " + e.Message);
             }
-        }
-
-        static string Unquote(string s) {
-            return s.Length > 1 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
         }
 
         // a player can only touch what is there: active objects only
@@ -96,7 +92,7 @@ namespace Cubiq {
                 case "down": step = Vector3.down; break;
                 default: throw new ArgumentException("swipe NAME left|right|up|down");
             }
-            Vector3 p = ScreenPoint(Find(Unquote(rest.Substring(0, space).Trim())));
+            Vector3 p = ScreenPoint(Find(rest.Substring(0, space).Trim()));
             Host.SetMouse(p, true, true, false);
             Host.Frame();
             for (int i = 1; i <= 3; i++) {
@@ -109,27 +105,9 @@ namespace Cubiq {
             Host.Frame();
         }
 
-        static List<string> Tokens(string s) {
-            List<string> tokens = new List<string>();
-            int i = 0;
-            while (i < s.Length) {
-                if (s[i] == ' ') { i++; continue; }
-                int end;
-                if (s[i] == '"' && (end = s.IndexOf('"', i + 1)) > 0) {
-                    tokens.Add(s.Substring(i + 1, end - i - 1));
-                } else {
-                    end = s.IndexOf(' ', i);
-                    if (end < 0) end = s.Length;
-                    tokens.Add(s.Substring(i, end - i));
-                }
-                i = end + 1;
-            }
-            return tokens;
-        }
-
         // a UI button: the method is looked for on the object's behaviours, then on its button target's
         static void Press(string rest, TextWriter output) {
-            List<string> tokens = Tokens(rest);
+            List<string> tokens = new List<string>(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
             for (int k = 1; k < tokens.Count; k++) {
                 GameObject go = GameObject.Find(string.Join(" ", tokens.GetRange(0, k)));
                 if (go == null) {
