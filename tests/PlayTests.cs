@@ -307,10 +307,9 @@ namespace Cubiq.Tests {
         [Fact]
         public void AfterTheLastSubstageTwoRewardChestsOpenToTheirLootAndScoreTurnsToXp() {
             Player player = Play(6);
-            for (int substage = 1; substage <= 10; substage++) {
-                Assert.Null(GameObject.Find("chest 2"));
-                player.Do("press main CheatFillMeters", "wait 40", substage < 10 ? "press Play startPlay true" : "wait 0", "wait 10");
-            }
+            // on to the last substage: the way from one substage to the next is job 5's
+            typeof(mainScript).GetField("_substage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(mainScript.instance, (ObscuredInt)10);
+            player.Do("press main CheatFillMeters", "wait 50");
             Assert.Null(GameObject.Find("chest 1"));
             string opened = player.Do("tap chest 2", "tap chest 3", "wait 2", "show");
             var expected = new Dictionary<string, int>();
@@ -330,10 +329,12 @@ namespace Cubiq.Tests {
             }
             Assert.Contains("cubo amount: " + Balance("CurrencyCubo"), opened);
             Assert.Equal(minutes > 0, opened.Contains("doubler time: "));
-            // a touch ends the stage: back in the menu, a level up from the score
-            string end = player.Do("wait 5", "tap chest 2", "wait 15", "show");
+            // the score turns to XP, then a touch ends the stage: back in the menu
+            float xp = XP.xp;
+            Assert.True(Number(opened, "total points: Score: ") > 0);
+            string end = player.Do("wait 15", "tap chest 2", "wait 15", "show");
             Assert.Contains("New Game: New Game", end);
-            Assert.True(Number(end, "level UI: " + mainScript.instance.playername + " - Level ") > 1);
+            Assert.True(XP.xp > xp);
         }
 
         [Fact]

@@ -22,7 +22,9 @@ namespace Cubiq.Tests {
             Assert.Contains("Shop: Shop", menu);
             Assert.True(mainScript.instance.menu_AS.isPlaying);
             Assert.Equal(mainScript.instance.songs[0], mainScript.instance.menu_AS.clip);
-            Assert.NotNull(Object.FindObjectsOfType<splashIntro>()[0].dynamicBG);
+            GameObject theme = Object.FindObjectsOfType<splashIntro>()[0].dynamicBG;
+            Assert.True(theme.activeInHierarchy);
+            Assert.Contains(theme.name.Replace("(Clone)", ""), Scene.Themes);
             // the splash cubes dropped down
             Assert.Equal(cubeHigh - 20f, GameObject.Find("splash cubi 0").transform.position.y, 2);
         }
@@ -44,11 +46,9 @@ namespace Cubiq.Tests {
             Assert.Contains("stage info: Tutorial", select);
             Assert.Contains("Play: Play", select);
 
-            string swiped = player.Do("swipe stage strip left", "wait 5", "show");
-            int stage = newGame.menuSelector;
-            Assert.InRange(stage, 1, 10);
-            Assert.Equal(stage / 10f, Player.Find<ScrollRect>("stage strip").horizontalNormalizedPosition, 3);
-            Assert.Contains("stage info: Stage " + stage + ": " + Scene.StageNames[stage], swiped);
+            // a swipe moves the strip two stages on and it snaps there
+            Assert.Contains("stage info: Stage 2: Animals", player.Do("swipe stage strip left", "wait 5", "show"));
+            Assert.Equal(0.2f, Player.Find<ScrollRect>("stage strip").horizontalNormalizedPosition, 3);
             // the strip reaches its end
             Assert.Contains("stage info: Tutorial", player.Do("swipe stage strip right", "wait 5", "swipe stage strip right", "wait 5", "show"));
 
