@@ -156,7 +156,7 @@ namespace Cubiq.Tests {
             Quaternion turn = cube.transform.rotation;
             player.Do("swipe cubi 12 left", "wait 2");
             Assert.Equal(120, Main.moves);
-            Assert.True(turn == cube.transform.rotation);
+            Assert.Equal(turn, cube.transform.rotation);
 
             Start(player);
             turn = cube.transform.rotation;
@@ -171,7 +171,7 @@ namespace Cubiq.Tests {
             Host.Frame();
             string shown = player.Do("wait 1", "swipe score UI left", "wait 2", "show");
             Assert.Contains("moves UI: 120", shown);
-            Assert.True(turn == cube.transform.rotation);
+            Assert.Equal(turn, cube.transform.rotation);
         }
 
         // ---- helpers: the wall as the player sees it -------------------------------------------------------
