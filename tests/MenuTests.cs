@@ -131,8 +131,8 @@ namespace Cubiq.Tests {
         [Fact] // job 15
         public void TypedPlayerNameIsShownWithLevelAndSaved() {
             var player = new Player();
-            // the name stops at 10 letters
-            string shown = player.Do(Menu, "tap player name", "type Bartholomew", "key Return", "wait 1", "show");
+            // a backspace takes the last letter back; the name stops at 10 letters
+            string shown = player.Do(Menu, "tap player name", "type Barthx\bolomew", "key Return", "wait 1", "show");
             Assert.Contains("player name: Bartholome\n", shown);
             Assert.Contains("level UI: Bartholome - Level 1", shown);
             Assert.Equal("Bartholome", PlayerPrefs.GetString("Player Name"));
@@ -164,6 +164,12 @@ namespace Cubiq.Tests {
             var again = new Player(player.Data);
             again.Do("wait 2", "console ShowStatProgress Cubos Spent");
             Assert.Contains("Locally stored value for Cubos Spent: 500.", Opencoding.Console.DebugConsole.Lines);
+
+            // closed while its entries wait to fill, reopened: the next update fills them
+            string reopened = again.Do(Menu, "press Achievements SetActive true", "wait 0.5", "press Close Achievements SetActive false",
+                "press Achievements SetActive true", "console ResetAchievements", "wait 2", "show");
+            Assert.Contains("achievements completed: Achievements completed 0/42", reopened);
+            Assert.Equal(14, reopened.Split('\n').Count(l => l.StartsWith("progress: ")));
         }
 
         [Fact] // job 17

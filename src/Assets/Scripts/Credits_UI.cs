@@ -21,7 +21,7 @@ public class Credits_UI : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
-		if(ourScrollRect.verticalNormalizedPosition>0 && Time.time > waitTime*Time.timeScale + timefloat)
+		if(ourScrollRect.verticalNormalizedPosition>0 && Time.time > waitTime + timefloat)
 		{
 			ourScrollRect.verticalNormalizedPosition -= 0.005f*Time.deltaTime;
 		}

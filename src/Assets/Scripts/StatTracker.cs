@@ -45,7 +45,7 @@ public class StatTracker : MonoBehaviour {
         }
     }
 
-    void OnApplicationExit() {
+    void OnApplicationQuit() {
         SaveStats();
     }
 

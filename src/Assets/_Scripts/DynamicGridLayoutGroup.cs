@@ -76,7 +76,7 @@ public class DynamicGridLayoutGroup : MonoBehaviour {
 
 		grid.constraint = GridLayoutGroup.Constraint.Flexible;
         float width = parent.rect.width/Column - grid.spacing.x*(Column-1)/Column - (float)(grid.padding.left) /Column - (float)(grid.padding.right) /Column;
-        float heigth = parent.rect.height/row - grid.spacing.y*(Row-1)/Row - (float)(grid.padding.top) / Row - (float)(grid.padding.bottom) / Row;
+        float heigth = parent.rect.height/Row - grid.spacing.y*(Row-1)/Row - (float)(grid.padding.top) / Row - (float)(grid.padding.bottom) / Row;
 
         if (float.IsInfinity(width) || float.IsNaN(width) || float.IsInfinity(heigth) || float.IsNaN(heigth))
         {

@@ -16,6 +16,7 @@ public class LerpColor : MonoBehaviour {
 			if(image == null)
 			{
 				Debug.LogWarning("No image to lerp colors. Removing this component.", gameObject);
+				enabled = false;
 				Destroy(this);	// Save some computing power.
 			}
 		}

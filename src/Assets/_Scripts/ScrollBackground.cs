@@ -11,7 +11,7 @@ public class ScrollBackground : MonoBehaviour {
 	
 	void Start()
 	{
-		offset = renderer.material.GetTextureOffset ("_MainTex");
+		savedOffset = renderer.material.GetTextureOffset ("_MainTex");
 	}
 	
 	void Update()

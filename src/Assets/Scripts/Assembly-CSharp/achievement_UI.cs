@@ -34,7 +34,7 @@ public class achievement_UI : MonoBehaviour
         {
             yield break;
         }
-        if (!this.achievementGO)
+        if (!this.achievementGO && this.ach_name.Count == 0)
         {
             yield break;
         }
@@ -48,7 +48,7 @@ public class achievement_UI : MonoBehaviour
             }
         }
         this.completed = 0;
-        int n = 0;
+        int n = this.ach_name.Count;
         while (n < UltimateMobileSettings.Instance.Achievements.Count / 3)
         {
             GameObject _entry = UnityEngine.Object.Instantiate(this.achievementGO, this.achievementGO.transform.position, this.achievementGO.transform.rotation) as GameObject;

@@ -45,7 +45,10 @@ public class enterName : MonoBehaviour
             }
             if (this.inputName && this.inputTimer < Time.time && !string.IsNullOrEmpty(Input.inputString))
             {
-                this.playername += Input.inputString;
+                foreach (char c in Input.inputString)
+                {
+                    this.playername = c != '\b' ? this.playername + c : this.playername.Substring(0, Mathf.Max(0, this.playername.Length - 1));
+                }
                 this.inputTimer = Time.time + 0.0001f;
             }
             if (Input.anyKeyDown)

@@ -34,7 +34,7 @@ public class fixHud : MonoBehaviour
             Camera.main.transform.position = new Vector3(-1.336213f, 5.022597f, -8.2f);
             this.transform.localScale = new Vector3(0.92f, 0.92f, 0.92f);
         }
-        if (Camera.main.aspect >= 1.63f && Camera.main.aspect < 1.686f)
+        if (Camera.main.aspect >= 1.63f && Camera.main.aspect < 1.7f)
         {
             base.transform.position = new Vector3(-6.129f, 4.98f, -4.5f);
             this.playfield.position = new Vector3(2.98f, 1.58f, this.playfield.position.z);
