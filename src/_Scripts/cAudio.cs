@@ -88,9 +88,9 @@ public static class cAudio {
         }
         if (label == "pitch") {
             source.pitch = volumeScale;
-            source.PlayOneShot(clip, GetVolume(label));
+            source.PlayOneShot(clip, 1f);
         } else {
-            source.PlayOneShot(clip, GetVolume(label) * volumeScale);
+            source.PlayOneShot(clip, volumeScale);
         }
     }
 

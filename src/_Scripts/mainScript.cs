@@ -1349,7 +1349,7 @@ public class mainScript : MonoBehaviour {
                                             counter += 1;
                                         }
                                         if (j + 6 < gridSquare && gridYarray[j + 5, 0] == gridYarray[j + 6, 0]) {
-                                            if (!destroyList.Contains(cubiInfo[gridYarray[j + 2, 6]].cubiGo)) {
+                                            if (!destroyList.Contains(cubiInfo[gridYarray[j + 6, 1]].cubiGo)) {
                                                 destroyList.Add(cubiInfo[gridYarray[j + 6, 1]].cubiGo);
                                                 counter += 1;
                                             }
@@ -2463,6 +2463,9 @@ public class mainScript : MonoBehaviour {
 		int rndZ = Random.Range(0,4);
 		cubi.transform.localEulerAngles = new Vector3(rndX * 90, rndY * 90, rndZ * 90);
 		
+        cubex = (int)Mathf.Round(cubi.transform.eulerAngles.x);
+        cubey = (int)Mathf.Round(cubi.transform.eulerAngles.y);
+        cubez = (int)Mathf.Round(cubi.transform.eulerAngles.z);
         if ((cubex >= 45) && (cubex < 135)) {
             cubex = 90;
         }
@@ -2503,9 +2506,6 @@ public class mainScript : MonoBehaviour {
         if ((cubez >= 315) || (cubez < 45)) {
             cubez = 0;
         }
-        cubex = (int)Mathf.Round(cubi.transform.eulerAngles.x);
-        cubey = (int)Mathf.Round(cubi.transform.eulerAngles.y);
-        cubez = (int)Mathf.Round(cubi.transform.eulerAngles.z);
         cubi.transform.eulerAngles = new Vector3(cubex, cubey, cubez);
 
 		fixPlaneRotation(cubi);
