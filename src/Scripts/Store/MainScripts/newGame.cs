@@ -84,7 +84,7 @@ private void SelectTutorialOrStageOne() {
 	if(menuSelector > 0)
 		return;
 
-	tutPlayed = bool.TryParse((PlayerPrefs.GetString("tutPlayed")), out tutPlayed);
+	bool.TryParse((PlayerPrefs.GetString("tutPlayed")), out tutPlayed);
 	if(!tutPlayed){
 		cubeScrollRect.horizontalNormalizedPosition = 0f;
 		menuSelector = 0;
@@ -154,7 +154,7 @@ public void iTweenThis(float _time){
 	snapSound.pitch = 1.5f;
 }
 IEnumerator trySnap() {
-	while(cubeScrollRect.velocity.sqrMagnitude < 1000f){
+	while(cubeScrollRect.velocity.sqrMagnitude < 1000f && !Input.GetMouseButton(0)){
 		yield return new WaitForSeconds(1f);
 	}
 	int levelSnap = menuSelector;

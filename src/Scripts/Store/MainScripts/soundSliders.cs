@@ -32,6 +32,7 @@ void Start() {
 				float _volume1 = PlayerPrefs.GetInt("Music Volume");
 				_volume1 = _volume1 / 100f;
 				_volume = _volume1;
+				ourMainScript.musicVolume = PlayerPrefs.GetInt("Music Volume");
 			}
 			transform.localPosition = new Vector3(_volume*4.2f - 2.3f, 0, -0.5f);
 			ourMusic.volume = _volume * musicOffset;

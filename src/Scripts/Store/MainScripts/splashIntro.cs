@@ -59,7 +59,7 @@ IEnumerator Start () {
 	}
 	cAudio.PlayOneShot("SFX", splashSounds[4], 1f);
 	float newAlpha = 0f;
-	for(int i = 0; i < 100; i ++){
+	for(int i = 0; i < 100 && !skipSplash; i ++){
 	prisaviaLogo.renderer.material.color = new Color(prisaviaLogoColor.r, prisaviaLogoColor.g, prisaviaLogoColor.b, 1f- newAlpha);
 	newAlpha += 0.01f;
 	yield return new WaitForSeconds(0.1f);
