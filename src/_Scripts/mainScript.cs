@@ -1724,7 +1724,7 @@ public class mainScript : MonoBehaviour {
     }
 
     public IEnumerator keepPlaying() {
-        _score = (int)score / 2;
+        _score = score / 2;
         _time = _stagesList[(currentStage - 1)].startingTime - (10 * (substage - 1));
         timeMesh.text = "" + time;
         _moves = _stagesList[(currentStage - 1)].startingMoves - (10 * (substage - 1));

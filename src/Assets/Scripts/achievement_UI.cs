@@ -51,7 +51,7 @@ public class achievement_UI : MonoBehaviour
         int n = this.ach_name.Count;
         while (n < UltimateMobileSettings.Instance.Achievements.Count / 3)
         {
-            GameObject _entry = UnityEngine.Object.Instantiate(this.achievementGO, this.achievementGO.transform.position, this.achievementGO.transform.rotation) as GameObject;
+            GameObject _entry = UnityEngine.Object.Instantiate(this.achievementGO, this.achievementGO.transform.position, this.achievementGO.transform.rotation);
             _entry.transform.SetParent(this.achievementGO.transform.parent, false);
             _entry.transform.rotation = this.achievementGO.transform.rotation;
             this.ach_star1.Add(_entry.transform.Find("star1").GetComponent<Image>());

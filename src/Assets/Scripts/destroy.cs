@@ -7,6 +7,6 @@ public class destroy : MonoBehaviour
 
     private void Start()
     {
-        UnityEngine.Object.Destroy(base.gameObject, (float)destroyTime);
+        UnityEngine.Object.Destroy(base.gameObject, destroyTime);
     }
 }

@@ -8,7 +8,7 @@ public class WizSpawner : MonoBehaviour {
 		if(ourWiz){
 			Destroy(ourWiz);
 		}
-		ourWiz = (GameObject) Instantiate(wizard, wizard.transform.position, wizard.transform.rotation);
+		ourWiz = Instantiate(wizard, wizard.transform.position, wizard.transform.rotation);
 		ourWiz.transform.parent = transform.parent;
 
 		ourWiz.SetActive(true);

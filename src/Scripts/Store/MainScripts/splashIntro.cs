@@ -25,7 +25,7 @@ IEnumerator Start () {
 		}while(counter < 3 && (levels[randompick] == "mushrooms" || levels[randompick] == "dice"));
 		
 	GameObject[] _dynamicBG = Resources.LoadAll<GameObject>("prefabs/" + levels[randompick]);
-	dynamicBG = Instantiate(_dynamicBG[0], new Vector3(99,99,99), transform.rotation)as GameObject;
+	dynamicBG = Instantiate(_dynamicBG[0], new Vector3(99,99,99), transform.rotation);
 	Vector3 v3Pos = new Vector3(0.09f, 0.1f, 1f);
 	shopLogoGO.transform.position = splashCam.ViewportToWorldPoint(v3Pos);
 	Color prisaviaLogoColor = prisaviaLogo.renderer.material.color;
