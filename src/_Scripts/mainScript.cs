@@ -1061,8 +1061,7 @@ public class mainScript : MonoBehaviour {
             uniqueName = PlayerPrefs.GetString("UniqueName");
             ClearUnityUniqueIdentifier();
         } else {
-            string deviceUniqueID = SystemInfo.deviceUniqueIdentifier;
-            uniqueName = deviceUniqueID;
+            uniqueName = SystemInfo.deviceUniqueIdentifier;
             PlayerPrefs.SetString("UnityName", uniqueName);
             Debug.Log("Unique device identifier from Unity is: " + uniqueName);
         }

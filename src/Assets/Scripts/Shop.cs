@@ -350,8 +350,7 @@ public class Shop : MonoBehaviour {
 			confirmBoxItems [1].SetActive (true);
 			this.ToggleCuboPopup(false);
 			if(confirmBoxImage == null) {
-				GameObject tmp = GameObject.Find ("confirm Button").transform.FindChild("coin image").gameObject;
-				confirmBoxImage = tmp.GetComponent<Image>();
+				confirmBoxImage = GameObject.Find ("confirm Button").transform.FindChild("coin image").GetComponent<Image>();
 			}
 			if (!confirmBox) {
 				bounce(confirmBoxItems[0]);

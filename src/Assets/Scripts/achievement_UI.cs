@@ -126,7 +126,7 @@ public class achievement_UI : MonoBehaviour
                 this.ach_progress[a].text = "Complete";
                 this.ach_progress[a].color = Color.green;
             }
-            Sprite sprite = new Sprite();
+            Sprite sprite;
             if (achievementCount > 0)
             {
                 sprite = UltimateMobileSettings.Instance.Achievements[a * 3 + achievementCount - 1].Sprite;

@@ -165,8 +165,7 @@ public class boosterSelect : MonoBehaviour
     public void ToggleAutoEnable(int ident)
     {
         this.autoEnablers[ident] *= -1;
-        string text = "autoBooster: " + ident;
-        PlayerPrefs.SetInt(text, this.autoEnablers[ident]);
+        PlayerPrefs.SetInt("autoBooster: " + ident, this.autoEnablers[ident]);
         this._AutoEnableBooster(ident, true);
     }
 
@@ -174,8 +173,7 @@ public class boosterSelect : MonoBehaviour
     {
         for (int a = 0; a < 4; a++)
         {
-            string text = "autoBooster: " + a;
-            this.autoEnablers[a] = PlayerPrefs.GetInt(text);
+            this.autoEnablers[a] = PlayerPrefs.GetInt("autoBooster: " + a);
             if (this.autoEnablers[a] == 0)
             {
                 this.autoEnablers[a] = -1;

@@ -85,8 +85,7 @@ public class enterName : MonoBehaviour
 
     private void OnMouseDown()
     {
-        string text = (!string.IsNullOrEmpty(this.playername)) ? this.playername : "Enter Name";
-        this.keyboard = TouchScreenKeyboard.Open(text, TouchScreenKeyboardType.NamePhonePad);
+        this.keyboard = TouchScreenKeyboard.Open(!string.IsNullOrEmpty(this.playername) ? this.playername : "Enter Name", TouchScreenKeyboardType.NamePhonePad);
         this.playername = string.Empty;
         this.inputName = true;
     }

@@ -9,8 +9,7 @@ public class Swim : MonoBehaviour {
 
     void SpawnFish() {
         for (int i = 0; i < fish.Length; i++) {
-            int cheese = UnityEngine.Random.Range(0, 10);
-            if (cheese == 0) {
+            if (UnityEngine.Random.Range(0, 10) == 0) {
                 fish[i].Emit(UnityEngine.Random.Range(0,5));
                 
             }

@@ -29,9 +29,7 @@ void Start() {
 			_volume = ourMainScript.musicVolume / 100f;
 			musicOffset = _volume * 2f;
 			if (PlayerPrefs.HasKey ("Music Volume")){
-				float _volume1 = PlayerPrefs.GetInt("Music Volume");
-				_volume1 = _volume1 / 100f;
-				_volume = _volume1;
+				_volume = PlayerPrefs.GetInt("Music Volume") / 100f;
 				ourMainScript.musicVolume = PlayerPrefs.GetInt("Music Volume");
 			}
 			transform.localPosition = new Vector3(_volume*4.2f - 2.3f, 0, -0.5f);
@@ -39,8 +37,7 @@ void Start() {
 			ourMusic.Play();
 		}else{
 			if (PlayerPrefs.HasKey ("Fx Volume")){
-				int _volume1 = PlayerPrefs.GetInt("Fx Volume");
-				ourMainScript.soundFXVolume = _volume1;
+				ourMainScript.soundFXVolume = PlayerPrefs.GetInt("Fx Volume");
 			}
 			_volume = ourMainScript.soundFXVolume / 100f;
 			transform.localPosition = new Vector3(_volume*4.2f - 2.3f, -0.7864899f, -0.5f);
