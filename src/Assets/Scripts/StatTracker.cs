@@ -102,13 +102,13 @@ public class StatTracker : MonoBehaviour {
     }
 
     // Gets the current progress achievement progress between the passed in local stat and the achievements
-    int MergeStat(int localStat, string CheevoStat) {
-        int cheevoStat = SA_Singleton<UM_GameServiceManager>.Instance.GetAchievementProgressInSteps(CheevoStat + "_Gold");
+    int MergeStat(int localStat, string cheevoName) {
+        int cheevoStat = SA_Singleton<UM_GameServiceManager>.Instance.GetAchievementProgressInSteps(cheevoName + "_Gold");
         if (cheevoStat < localStat) {
-            if (CheevoStat == "Combo" || CheevoStat == "Double_Combo" || CheevoStat == "Triple_Combo" || CheevoStat == "Quad_Combo" || CheevoStat == "Monster_Combo") {
-                Achievements.IncrementComboCheevo(CheevoStat, localStat);
+            if (cheevoName == "Combo" || cheevoName == "Double_Combo" || cheevoName == "Triple_Combo" || cheevoName == "Quad_Combo" || cheevoName == "Monster_Combo") {
+                Achievements.IncrementComboCheevo(cheevoName, localStat);
             } else {
-                Achievements.IncrementCheevo(CheevoStat, localStat);
+                Achievements.IncrementCheevo(cheevoName, localStat);
             }
         }
         return Mathf.Max(localStat, cheevoStat);

@@ -58,7 +58,7 @@ public class boosterSelect : MonoBehaviour
         }
     }
 
-    private void _SoomlaGoodBalanceChanged(VirtualGood vg, int a, int b)
+    private void _SoomlaGoodBalanceChanged(VirtualGood good, int total, int delta)
     {
         this.UpdateBoosterAmounts();
     }

@@ -141,15 +141,15 @@ public class lootSystem : MonoBehaviour
 	{
 		int itemFound = Random.Range (0, 100);
 		if (itemFound <= 55) {
-			_chestScrpt.lootType = 1; //from the itemType we know this is xp reward//
-			int xpAmount = Random.Range (0, 100);
-			if (xpAmount <= 60) {
+			_chestScrpt.lootType = 1; //from the itemType we know this is doubler reward//
+			int doublerAmount = Random.Range (0, 100);
+			if (doublerAmount <= 60) {
 				_chestScrpt.itemsReward [2] = 5 * chestType;
-			} else if (xpAmount <= 80) {
+			} else if (doublerAmount <= 80) {
 				_chestScrpt.itemsReward [2] = 10 * chestType;
-			} else if (xpAmount <= 90) {
+			} else if (doublerAmount <= 90) {
 				_chestScrpt.itemsReward [2] = 15 * chestType;
-			} else if (xpAmount <= 97) {
+			} else if (doublerAmount <= 97) {
 				_chestScrpt.itemsReward [2] = 30 * chestType;
 			} else {
 				_chestScrpt.itemsReward [2] = 60 * chestType;
@@ -157,11 +157,11 @@ public class lootSystem : MonoBehaviour
 						
 		}
 		else if (itemFound <= 85) {
-			_chestScrpt.lootType = 8; //from the itemType we know this is sandwich reward//
-			int sandwichAmount = Random.Range (0, 100);
-			if (sandwichAmount <= 75){
+			_chestScrpt.lootType = 8; //from the itemType we know this is bomb reward//
+			int bombAmount = Random.Range (0, 100);
+			if (bombAmount <= 75){
 				_chestScrpt.itemsReward[0] = 1 * chestType;
-			} else if (sandwichAmount <= 95){
+			} else if (bombAmount <= 95){
 				_chestScrpt.itemsReward[0] = 2 * chestType;
 					} else {
 				_chestScrpt.itemsReward[0] = 3 * chestType;
@@ -169,11 +169,11 @@ public class lootSystem : MonoBehaviour
 
 		}
 		else {
-			_chestScrpt.lootType = 9; //from the itemType we know this is a cup of tea reward//
-			int teaAmount = Random.Range (0, 100);
-			if (teaAmount <= 75){
+			_chestScrpt.lootType = 9; //from the itemType we know this is nuke reward//
+			int nukeAmount = Random.Range (0, 100);
+			if (nukeAmount <= 75){
 				_chestScrpt.itemsReward[1] = 1 * chestType;
-			} else if (teaAmount <= 95){
+			} else if (nukeAmount <= 95){
 				_chestScrpt.itemsReward[1] = 2 * chestType;
 			} else {
 				_chestScrpt.itemsReward[1] = 3 * chestType;

@@ -19,9 +19,9 @@ bool onScreen;
 void Start() {
 	if(gameObject.name == "slider - music") {
 		isMusic = true;
-		GameObject MUSIC = GameObject.FindWithTag("music");
-		if(MUSIC) {
-			ourMusic = MUSIC.GetComponent<AudioSource>();
+		GameObject music = GameObject.FindWithTag("music");
+		if(music) {
+			ourMusic = music.GetComponent<AudioSource>();
 		}
 	}	
 		if(isMusic && ourMusic) {
@@ -56,15 +56,15 @@ void Update () {
 	if(onScreen) {
 		if (Input.GetMouseButton(0)) {
 			Vector3 mousePos = Input.mousePosition;
-			Ray mres = Camera.main.ScreenPointToRay(mousePos);
-			RaycastHit thitinfo;
-			if(Physics.Raycast(mres, out thitinfo)){
-				if(thitinfo.collider.gameObject == this.gameObject){
+			Ray mouseRay = Camera.main.ScreenPointToRay(mousePos);
+			RaycastHit hitInfo;
+			if(Physics.Raycast(mouseRay, out hitInfo)){
+				if(hitInfo.collider.gameObject == this.gameObject){
 					pressing = true;
 				}
 			}
 			if(pressing){
-				sliderpos = Mathf.Clamp(mres.origin.x, zero.position.x, max.position.x);
+				sliderpos = Mathf.Clamp(mouseRay.origin.x, zero.position.x, max.position.x);
 				transform.position = new Vector3(sliderpos, transform.position.y, transform.position.z);
 				_volume = (sliderpos - zero.position.x) /4.2f;
 				if(isMusic && ourMusic) {
