@@ -3,46 +3,46 @@ using UnityEngine;
 
 public class backdropscript : MonoBehaviour
 {
-    private Hashtable bdV;
-    private Hashtable bdH;
-    private Hashtable eV;
+    private Hashtable verticalScroll;
+    private Hashtable horizontalScroll;
+    private Hashtable enemyMove;
     public GameObject enemy;
     private float Yoffset = 0.33f;
     private float Xoffset = 0.01f;
 
     private void Start()
     {
-        this.bdH = new Hashtable();
-        this.bdH.Add("from", 0f);
-        this.bdH.Add("to", 0.33f);
-        this.bdH.Add("time", 9f);
-        this.bdH.Add("onComplete", "startV");
-        this.bdH.Add("onupdate", "updateFromValue1");
-        this.bdV = new Hashtable();
-        this.bdV.Add("from", 0.33f);
-        this.bdV.Add("to", 0f);
-        this.bdV.Add("time", 9f);
-        this.bdV.Add("onupdate", "updateFromValue2");
-        this.eV = new Hashtable();
-        this.eV.Add("y", 7.4f);
-        this.eV.Add("easetype", "linear");
-        this.eV.Add("time", 9f);
-        iTween.ValueTo(base.gameObject, this.bdH);
+        this.horizontalScroll = new Hashtable();
+        this.horizontalScroll.Add("from", 0f);
+        this.horizontalScroll.Add("to", 0.33f);
+        this.horizontalScroll.Add("time", 9f);
+        this.horizontalScroll.Add("onComplete", "startVerticalScroll");
+        this.horizontalScroll.Add("onupdate", "updateXoffset");
+        this.verticalScroll = new Hashtable();
+        this.verticalScroll.Add("from", 0.33f);
+        this.verticalScroll.Add("to", 0f);
+        this.verticalScroll.Add("time", 9f);
+        this.verticalScroll.Add("onupdate", "updateYoffset");
+        this.enemyMove = new Hashtable();
+        this.enemyMove.Add("y", 7.4f);
+        this.enemyMove.Add("easetype", "linear");
+        this.enemyMove.Add("time", 9f);
+        iTween.ValueTo(base.gameObject, this.horizontalScroll);
         base.InvokeRepeating("setEnemyBackground", 0f, 0.1f);
     }
 
-    public void startV()
+    public void startVerticalScroll()
     {
-        iTween.ValueTo(base.gameObject, this.bdV);
-        iTween.MoveTo(this.enemy, this.eV);
+        iTween.ValueTo(base.gameObject, this.verticalScroll);
+        iTween.MoveTo(this.enemy, this.enemyMove);
     }
 
-    public void updateFromValue1(float newValue)
+    public void updateXoffset(float newValue)
     {
         this.Xoffset = newValue;
     }
 
-    public void updateFromValue2(float newValue)
+    public void updateYoffset(float newValue)
     {
         this.Yoffset = newValue;
     }
