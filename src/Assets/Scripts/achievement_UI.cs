@@ -137,12 +137,6 @@ public class achievement_UI : MonoBehaviour
             }
             this.ach_icon[a].sprite = sprite;
         }
-        this.ach_completed.text = string.Concat(new object[]
-        {
-            "Achievements completed ",
-            this.completed,
-            "/",
-            UltimateMobileSettings.Instance.Achievements.Count
-        });
+        this.ach_completed.text = "Achievements completed " + this.completed + "/" + UltimateMobileSettings.Instance.Achievements.Count;
     }
 }

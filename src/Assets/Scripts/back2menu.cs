@@ -31,54 +31,16 @@ public class back2menu : MonoBehaviour
 
     public void ShowCube()
     {
-        iTween.MoveTo(base.gameObject, iTween.Hash(new object[]
-        {
-            "y",
-            2.55f,
-            "time",
-            2,
-            "easetype",
-            "easeInOutCubic",
-            "delay",
-            3
-        }));
-        iTween.RotateTo(base.gameObject, iTween.Hash(new object[]
-        {
-            "rotation",
-            new Vector3(0f, 0f, 0f),
-            "time",
-            2,
-            "easetype",
-            "easeOutBounce",
-            "delay",
-            3
-        }));
+        iTween.MoveTo(base.gameObject, iTween.Hash("y", 2.55f, "time", 2, "easetype", "easeInOutCubic", "delay", 3));
+        iTween.RotateTo(base.gameObject, iTween.Hash("rotation", new Vector3(0f, 0f, 0f), "time", 2, "easetype", "easeOutBounce", "delay", 3));
         StartCoroutine(this._PlayWhooshCoroutine(this._mainScrpt.soundFx[11], 4f));
         this._hidden = false;
     }
 
     public void HideCube()
     {
-        iTween.MoveTo(base.gameObject, iTween.Hash(new object[]
-        {
-            "y",
-            -7f,
-            "time",
-            2,
-            "easetype",
-            "easeInOutCubic"
-        }));
-        iTween.RotateTo(base.gameObject, iTween.Hash(new object[]
-        {
-            "rotation",
-            new Vector3(270f, 0f, 0f),
-            "time",
-            2,
-            "easetype",
-            "easeOutBounce",
-            "delay",
-            0
-        }));
+        iTween.MoveTo(base.gameObject, iTween.Hash("y", -7f, "time", 2, "easetype", "easeInOutCubic"));
+        iTween.RotateTo(base.gameObject, iTween.Hash("rotation", new Vector3(270f, 0f, 0f), "time", 2, "easetype", "easeOutBounce", "delay", 0));
         StartCoroutine(this._PlayWhooshCoroutine(this._mainScrpt.soundFx[12], 0f));
         this._hidden = true;
     }
@@ -152,13 +114,7 @@ public class back2menu : MonoBehaviour
             {
                 yield return 0;
             }
-            iTween.MoveTo(this._mainScrpt.bonus.transform.parent.gameObject, iTween.Hash(new object[]
-            {
-                "y",
-                20.78189f,
-                "time",
-                6
-            }));
+            iTween.MoveTo(this._mainScrpt.bonus.transform.parent.gameObject, iTween.Hash("y", 20.78189f, "time", 6));
             Fader.Instance.StopAllFadings();
             this._mainScrpt.screenWipe.SetActive(false);
         }

@@ -8,7 +8,7 @@ public class SendFeedback : MonoBehaviour {
 	{
 		Debug.Log("Feedback button has been pressed.");
 		DebugConsole.Instance.EmailLog();
-		ExtensionMethods.ExecuteWhen(this, () => { DebugConsole.IsVisible = false; },  () => { return DebugConsole.IsVisible; } );
+		this.ExecuteWhen(() => { DebugConsole.IsVisible = false; },  () => { return DebugConsole.IsVisible; } );
 	}
 
     void OnMouseDown()
