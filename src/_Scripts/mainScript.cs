@@ -1176,7 +1176,7 @@ public class mainScript : MonoBehaviour {
         for (int i = 0; i < 6; i++) {
 			cubeSideMeters[i].material.SetFloat("_ClippingAngle", 0);
             previous_meter_amount[i] = meter_amount[i];
-			cubeSideMeters[i].material.SetFloat("_OffsetAngle", (0.75f * 2 * Mathf.PI));
+			cubeSideMeters[i].material.SetFloat("_OffsetAngle", (0.75f * meter_full));
         }
     }
 

@@ -234,13 +234,13 @@ public class Shop : MonoBehaviour {
 			foreach (Transform child in _instance.buyCuboCards[i].transform) {
 				if (child.name == "item name") {
 					if (i < shopitems.Length) {
-						child.GetComponent<Text> ().text = shopitems [i+9].name;
+						child.GetComponent<Text> ().text = shopitems [i+adShopCard].name;
 					}
 				}
 				else if (child.name == "item price") {
 					if(i < shopitems.Length) {
-						if(shopitems[i+9].moneyCost > 0.0f) {
-							child.GetComponent<Text> ().text = "$" + shopitems [i+9].moneyCost.ToString();
+						if(shopitems[i+adShopCard].moneyCost > 0.0f) {
+							child.GetComponent<Text> ().text = "$" + shopitems [i+adShopCard].moneyCost.ToString();
 							if(child.GetComponent<Text> ().color != Color.black) {
 								child.GetComponent<Text> ().color = moneyColor;
 							}
@@ -251,9 +251,9 @@ public class Shop : MonoBehaviour {
 				}
 				else if (child.name == "coin image") {
 					if (i < shopitems.Length) {
-						if(shopitems[i+9].cuboCost > 0) {
+						if(shopitems[i+adShopCard].cuboCost > 0) {
 							child.GetComponent<Image> ().sprite = currencyIcons[0];
-						} else if(shopitems [i+9].moneyCost > 0.0f) {
+						} else if(shopitems [i+adShopCard].moneyCost > 0.0f) {
 							continue;
 						} else {
 							child.GetComponent<Image> ().sprite = currencyIcons [4];
@@ -262,12 +262,12 @@ public class Shop : MonoBehaviour {
 				}
 				else if (child.name == "item description") {
 					if (i < shopitems.Length) {
-						child.GetComponent<Text> ().text = shopitems [i+9].description;
+						child.GetComponent<Text> ().text = shopitems [i+adShopCard].description;
 					}
 				}
 				else if (child.name == "item image") {
 					if (i < shopitems.Length) {
-						child.GetComponent<Image> ().sprite = shopitems [i+9].icon;
+						child.GetComponent<Image> ().sprite = shopitems [i+adShopCard].icon;
 					}
 				}
 			}
