@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace Cubiq.Tests {
-    // Jobs 14-25: XP, name, achievements, leaderboard, settings, credits, quit, console, update check,
+    // XP, name, achievements, leaderboard, settings, credits, quit, console, update check,
     // status boxes, theme decorations, screen fitting and effects.
     public class MenuTests {
         const string Menu = "wait 40";
@@ -108,7 +108,7 @@ namespace Cubiq.Tests {
             }
         }
 
-        [Fact] // job 14
+        [Fact]
         public void NukedCubesRaiseTheLevelShownWithTheNameWhichUnlocksStageTwo() {
             var player = new Player();
             player.Do(Menu, "tap player name", "type Ann", "key Return");
@@ -128,7 +128,7 @@ namespace Cubiq.Tests {
             Assert.True(GameObject.Find("stage 3 pivot").transform.Find("chain").gameObject.activeSelf);
         }
 
-        [Fact] // job 15
+        [Fact]
         public void TypedPlayerNameIsShownWithLevelAndSaved() {
             var player = new Player();
             // a backspace takes the last letter back; the name stops at 10 letters
@@ -142,7 +142,7 @@ namespace Cubiq.Tests {
             Assert.Contains("level UI: Bartholome - Level 1", restarted);
         }
 
-        [Fact] // job 16
+        [Fact]
         public void AchievementsScreenListsFamiliesWithStarsDescriptionAndProgress() {
             var player = new Player();
             player.Do(Menu);
@@ -172,7 +172,7 @@ namespace Cubiq.Tests {
             Assert.Equal(14, reopened.Split('\n').Count(l => l.StartsWith("progress: ")));
         }
 
-        [Fact] // job 17
+        [Fact]
         public void GameOverSubmitsScoreLevelAndNameAndReadsTheBoardBestFirst() {
             var player = new Player();
             // other players' scores already on the service
@@ -188,7 +188,7 @@ namespace Cubiq.Tests {
             Assert.Equal(1, board[1].level);
         }
 
-        [Fact] // job 18
+        [Fact]
         public void SettingsChangeAndSaveVolumesAndBackgroundThatTheGameThenUses() {
             var player = new Player();
             player.Do(Menu, "press Settings SetActive true", "wait 3", "swipe slider - fx left", "swipe slider - music left", "wait 0.5");
@@ -218,7 +218,7 @@ namespace Cubiq.Tests {
             Assert.True(UnityEngine.Object.FindObjectsOfType<splashIntro>()[0].dynamicBG.GetComponent<dynamicOrstaticBG>().staticBG.activeSelf);
         }
 
-        [Fact] // job 19
+        [Fact]
         public void CreditsScrollFromTheTopAndLinkOpensItsUrl() {
             var player = new Player();
             string shown = player.Do(Menu, "press Credits SetActive true", "wait 10", "show");
@@ -237,7 +237,7 @@ namespace Cubiq.Tests {
             Assert.Equal(1f, scroll.verticalNormalizedPosition);
         }
 
-        [Fact] // job 20
+        [Fact]
         public void EscapeInMenuOpensQuitBoxAndYesQuits() {
             var player = new Player();
             Assert.DoesNotContain("quit question:", player.Do(Menu, "show"));
@@ -246,7 +246,7 @@ namespace Cubiq.Tests {
             Assert.True(Host.HasQuit);
         }
 
-        [Fact] // job 21
+        [Fact]
         public void ConsoleCommandsEachShowOrChangeWhatTheyNameAndFeedbackWritesTheLog() {
             var player = new Player();
             player.Do(Menu);
@@ -292,7 +292,7 @@ namespace Cubiq.Tests {
             Assert.False(PlayerPrefs.HasKey("UniqueName"));
         }
 
-        [Fact] // job 22
+        [Fact]
         public void VersionLabelSaysUpdateOnlyWhenServerHasNewerVersion() {
             string newer = VersionLabelWhenServerAnswers("2", out string request);
             Assert.Equal("GET http://updates.example/cubiq/version HTTP/1.1", request);
@@ -305,7 +305,7 @@ namespace Cubiq.Tests {
             Assert.DoesNotContain("UPDATE", same);
         }
 
-        [Fact] // job 23
+        [Fact]
         public void StatusBoxesShowTheirMessageAndTitleUntilOk() {
             var player = new Player();
             string failure = player.Do(Menu, "tap Shop", "press Shop Card 10 buttonclicked 10", "show");
@@ -321,7 +321,7 @@ namespace Cubiq.Tests {
             Assert.DoesNotContain("success title:", player.Do("press Success OK closeThis", "show"));
         }
 
-        [Fact] // job 24
+        [Fact]
         public void EachStageThemeAnimatesWhileShownAndItsSoundsStopWhenItGoes() {
             var player = new Player();
             player.Do(Menu, "press main CheatUnlockAllStages");
@@ -351,7 +351,7 @@ namespace Cubiq.Tests {
             }
         }
 
-        [Fact] // job 25
+        [Fact]
         public void WideScreenFitsHudAndCamerasAndScreenEffectsRun() {
             var player = new Player();
             player.Do("screen 1920 1080", "wait 2");
@@ -389,7 +389,7 @@ namespace Cubiq.Tests {
             Near(1.5f, cell.y);
         }
 
-        // ---- faults in the rules and error paths the jobs rest on ----
+        // ---- faults in the rules and error paths these screens rest on ----
 
         [Fact]
         public void ClearedPlayerNameIsNotSubmittedAtGameOver() {

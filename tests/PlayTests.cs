@@ -9,7 +9,7 @@ using UnityEngine.Advertisements;
 using Xunit;
 
 namespace Cubiq.Tests {
-    // Jobs 5–13: a stage played through as a player of the example's scene plays it.
+    // A stage played through as a player of the example's scene plays it.
     public class PlayTests {
         // a new start of the game (its dice seeded, so that a run repeats), on to the get-ready screen of the stage
         static Player Ready(int stage, string data = null) {
@@ -307,7 +307,7 @@ namespace Cubiq.Tests {
         [Fact]
         public void AfterTheLastSubstageTwoRewardChestsOpenToTheirLootAndScoreTurnsToXp() {
             Player player = Play(6);
-            // on to the last substage: the way from one substage to the next is job 5's
+            // on to the last substage: the way from one substage to the next is the stage complete test's
             typeof(mainScript).GetField("_substage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(mainScript.instance, (ObscuredInt)10);
             player.Do("press main CheatFillMeters", "wait 50");
             Assert.Null(GameObject.Find("chest 1"));

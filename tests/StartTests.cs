@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace Cubiq.Tests {
-    // Jobs 1–4: start-up and splash, stage select, get-ready screen, swipe and match.
+    // Start-up and splash, stage select, get-ready screen, swipe and match.
     public class StartTests {
         static mainScript Main => mainScript.instance;
 
