@@ -14,7 +14,7 @@ public class Achievements : MonoBehaviour
         }
     }
 
-    #region MonoBehavior
+    #region MonoBehaviour
     void Start()
     {
         DontDestroyOnLoad(this);
